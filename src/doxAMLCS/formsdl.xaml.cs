@@ -1,5 +1,5 @@
 using torriVan.ServiceReference1;
-using Melvinix;
+using Iamlcs;
 using System;
 using System.Collections.Generic;
 using System.Data;

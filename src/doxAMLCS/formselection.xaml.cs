@@ -1,4 +1,4 @@
-using Melvinix;
+using Iamlcs;
 using System;
 using System.Data;
 using System.Globalization;

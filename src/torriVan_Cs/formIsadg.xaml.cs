@@ -1,4 +1,4 @@
-using Melvinix;
+using Iamlcs;
 using System;
 using System.Collections.Generic;
 using System.Deployment.Application;

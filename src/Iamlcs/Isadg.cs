@@ -1,0 +1,51 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Data;
+using System.Text;
+
+namespace Iamlcs
+{
+    public static class IsadgDB
+    {
+        public static DataTable GetFonds()
+        {
+            throw new NotImplementedException();
+        }
+    }
+
+    public class IsadgDBElement
+    {
+        public string ID;
+        public string Titre;
+        public string Cote;
+        public bool IsExpanded;
+        public bool ChildrenAreLoaded;
+        public IsadgDBCollection IsadgDBChildren = new IsadgDBCollection();
+
+        public void ExportToRtf(StringBuilder rtf, int level)
+        {
+            throw new NotImplementedException();
+        }
+    }
+
+    public class IsadgDBCollection : ObservableCollection<IsadgDBElement>
+    {
+        public void ClearOnUI()
+        {
+            throw new NotImplementedException();
+        }
+    }
+
+    public static class Rtf
+    {
+        public class intro
+        {
+            public string rtf;
+
+            public intro(string title, string author)
+            {
+                throw new NotImplementedException();
+            }
+        }
+    }
+}
