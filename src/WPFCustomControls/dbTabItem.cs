@@ -3,55 +3,78 @@ using System.Collections.Generic;
 using System.Data;
 using System.Windows;
 using System.Windows.Controls;
-using SearchCriterionAdvancedGroup = Iamlcs.SqlQueryGeneration.SearchCriterionAdvancedGroup;
 
 namespace WPFCustomControls
 {
     public enum dbTabItemType { Fiche, Requete }
 
-    public class dbTabItem : TabItem
+    /// <summary>
+    /// Un onglet de formEncodage2 : une liste de résultats (Requete, dbTabItem.Requete.cs) ou une fiche (Fiche, dbTabItem.Fiche.cs).
+    /// </summary>
+    public partial class dbTabItem : TabItem
     {
         public dbTabItemType Type;
-        public ListView dbListView;
-        public ListView SourceLv;
-        public Image imgFileName = new Image();
-        public Expander dbExpanderPreview;
-        public string fileSource;
-        public string Cote;
+        public int Login;
+        public string PreviewUrl;
+        public string FolderArchives;
+        public Dictionary<string, bool> FieldsToDuplicate;
         public string dbRecordID;
+        public string DbID;
+        public string OngletsMasques;
+        public dbListsCorrectionsTool Dblct;
+        public bool IsNewRecord;
+        public DataSet NonEditableTables;
+        public ListView SourceLv;
+        public string fileSource;
+        public Image imgFileName = new Image();
         public string IsadgParentID = "";
 
         public dbTabItem(dbTabItemType type, int login, string previewUrl, string folderArchives, string fileName, string header,
             Dictionary<string, bool> fieldsToDuplicate, string dbRecordID, DataSet existingDS, string dbID, ListView sourceLv,
             string ongletsMasques, dbListsCorrectionsTool dblct, int position, bool isNewRecord, DataSet nonEditableTables)
         {
-            throw new NotImplementedException();
+            Type = type;
+            Login = login;
+            PreviewUrl = previewUrl;
+            FolderArchives = folderArchives;
+            fileSource = fileName;
+            FieldsToDuplicate = fieldsToDuplicate;
+            this.dbRecordID = dbRecordID;
+            DbID = dbID;
+            SourceLv = sourceLv;
+            OngletsMasques = ongletsMasques;
+            Dblct = dblct;
+            IsNewRecord = isNewRecord;
+            NonEditableTables = nonEditableTables;
+            if (type == dbTabItemType.Requete)
+            {
+                InitRequete(header);
+            }
+            else
+            {
+                InitFiche(header, existingDS, position);
+            }
         }
 
-        public void executeSearch(string plainText, Dictionary<int, bool> searchedZones, List<SearchCriterionAdvancedGroup> criteriaGroups, string rawQuery, string queryFilter)
+        public void Refresh()
         {
-            throw new NotImplementedException();
+            if (Type == dbTabItemType.Requete) RefreshRequete(); else RefreshFiche();
         }
 
-        public void Refresh() { throw new NotImplementedException(); }
-        public void doSave(bool saveAs) { throw new NotImplementedException(); }
-        public void openBF(string fileName) { throw new NotImplementedException(); }
-        public Dictionary<string, MessageBoxResult> CheckOnClose() { throw new NotImplementedException(); }
-        public void changercrearepr_Click(object sender, RoutedEventArgs e) { throw new NotImplementedException(); }
-        public void ShowField(string dbFieldID) { throw new NotImplementedException(); }
-        public void MoveToFicheNextGen(int position) { throw new NotImplementedException(); }
-        public void SendToBase() { throw new NotImplementedException(); }
-        public void executeDuplicate(string newID, string newCote, string isadgParentID) { throw new NotImplementedException(); }
-        public void dupliquer_Click(object sender, RoutedEventArgs e) { throw new NotImplementedException(); }
-    }
+        public void doSave(bool saveAs)
+        {
+            if (Type == dbTabItemType.Requete) SaveRequete(saveAs); else SaveFiche(saveAs);
+        }
 
-    public class dbDockPanelWithListView : DockPanel
-    {
-        public string CrossTableName = "";
-        public string CrossTableRang = "";
+        public void openBF(string fileName)
+        {
+            if (Type == dbTabItemType.Requete) OpenRequete(fileName); else OpenFiche(fileName);
+        }
 
-        public void AddNewEntry(DataRow source) { throw new NotImplementedException(); }
-        public void VerticalMove(int direction) { throw new NotImplementedException(); }
-        public void HorizontalMove(int direction) { throw new NotImplementedException(); }
+        /// <summary>Oui/Non/Annuler de l'onglet à la fermeture ; Annuler garde la fenêtre ouverte.</summary>
+        public Dictionary<string, MessageBoxResult> CheckOnClose()
+        {
+            return Type == dbTabItemType.Requete ? CheckOnCloseRequete() : CheckOnCloseFiche();
+        }
     }
 }
