@@ -102,6 +102,11 @@ namespace torriVan
             FSNWIKI.Show();
         }
 
+        private void FoldersBtn_Click(object sender, RoutedEventArgs e)
+        {
+            new formIsadg().Show();
+        }
+
         private void OpenChildrenBtn_Click(object sender, RoutedEventArgs e)
         {
             IsadgDBElement SelectedIsadgElement = GridIsadg.ElmtsTV.SelectedItem as IsadgDBElement;
