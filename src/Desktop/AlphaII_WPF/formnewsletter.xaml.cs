@@ -279,7 +279,7 @@ namespace torriVan
                 locSQL.CommandText = "select * from actus where actusID=" + actusID;
                 DataRow record = locSQL.GetDataTable().Rows[0];
 
-                string siteURL = "http://intranet.example/api/synchrolistener.aspx";
+                string siteURL = ExtensionsMethods.GetWebServerName() + "/api/synchrolistener.aspx";
 
                 NameValueCollection postRequest = new NameValueCollection();
 
