@@ -1,11 +1,43 @@
-using System;
+using System.Data;
 using System.Windows;
+using Iamlcs;
 
 namespace WPFCustomControls
 {
     public partial class dbTabItem
     {
-        public void executeDuplicate(string newID, string newCote, string isadgParentID) { throw new NotImplementedException(); }
-        public void dupliquer_Click(object sender, RoutedEventArgs e) { throw new NotImplementedException(); }
+        /// <summary>
+        /// Ouvre une nouvelle fiche (onglet de formEncodage2) avec les champs à dupliquer de cette fiche sous le nouvel id
+        /// (et la nouvelle cote pour les archives) ; IsadgParentID est écrit avec elle à l'envoi vers la base.
+        /// </summary>
+        public void executeDuplicate(string newID, string newCote, string isadgParentID)
+        {
+            SQL sql = new SQL("AlphaII", false);
+            sql.CommandText = "select dbTableName from dbTable where dbTableDb=" + DbID + " and dbTableFinalField=1";
+            string centralTable = sql.GetDataTable().Rows[0]["dbTableName"].ToString();
+            sql.CommandText = @"select dbZoneIDdbField, dbZoneName, dbZoneName2, dbZoneTableName, dbZoneCrossName, dbTableName, dbTableIDField
+                from dbZone
+                inner join dbField on dbZone.dbZoneIDdbField=dbField.dbFieldID
+                inner join dbTable on dbZone.dbZoneIDdbTable=dbTable.dbTableID
+                where dbFieldDb=" + DbID;
+            DataTable zones = sql.GetDataTable();
+
+            DataSet copy = RecordDuplication.Copy(Record.ds, centralTable, zones, FieldsToDuplicate, newID, newCote, isadgParentID, Login);
+            torriVan.formEncodage2 encodage = Window.GetWindow(this) as torriVan.formEncodage2;
+            encodage.AddTab(dbTabItemType.Fiche, PreviewUrl, newID, null, copy, true, isadgParentID);
+        }
+
+        /// <summary>Duplication hors archives : le nouvel id vient de riMax (colonne de la table centrale), sans cote.</summary>
+        public void dupliquer_Click(object sender, RoutedEventArgs e)
+        {
+            SQL sql = new SQL("AlphaII", false);
+            sql.CommandText = "select dbTableName from dbTable where dbTableDb=" + DbID + " and dbTableFinalField=1";
+            string centralTable = sql.GetDataTable().Rows[0]["dbTableName"].ToString();
+            sql.CommandText = "select riMaxID" + centralTable + "+1 as newid from riMax";
+            string newid = sql.GetDataTable().Rows[0]["newid"].ToString();
+            sql.CommandText = "update riMax set riMaxID" + centralTable + "=" + newid;
+            sql.DoDIU((Window.GetWindow(this) as torriVan.formEncodage2).SyncActivated, Login.ToString());
+            executeDuplicate(newid, null, "");
+        }
     }
 }
