@@ -9,7 +9,9 @@ namespace Iamlcs
     {
         public static DataTable GetFonds()
         {
-            throw new NotImplementedException();
+            SQL sql = new SQL("AlphaII");
+            sql.CommandText = "select sdDptID as id, sdDptCote as cote from sdDpt where sdDptIDIsadgParent=0 and sdDptIsadgLevel='Fonds' order by sdDptCote";
+            return sql.GetDataTable();
         }
     }
 
