@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Windows;

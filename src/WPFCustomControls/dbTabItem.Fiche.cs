@@ -471,16 +471,7 @@ namespace WPFCustomControls
             Record.Save(fileSource);
             imgFileName.Visibility = Visibility.Visible;
             imgFileName.ToolTip = fileSource;
-
-            // Le menu des documents récents de formEncodage2 (ActualiserRecents) lit previousTabItem : 5 fichiers au plus.
-            List<string> recents = torriVan.Properties.Settings.Default.previousTabItem.Split('£').Where(s => s.Length > 0 && s != fileSource).ToList();
-            if (recents.Count > 4)
-            {
-                recents.RemoveAt(0);
-            }
-            recents.Add(fileSource);
-            torriVan.Properties.Settings.Default.previousTabItem = string.Join("£", recents);
-            torriVan.Properties.Settings.Default.Save();
+            AddToRecents();
         }
 
         private void OpenFiche(string fileName)

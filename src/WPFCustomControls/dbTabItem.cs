@@ -76,5 +76,11 @@ namespace WPFCustomControls
         {
             return Type == dbTabItemType.Requete ? CheckOnCloseRequete() : CheckOnCloseFiche();
         }
+
+        /// <summary>Le fichier enregistré rejoint les documents récents de la fenêtre.</summary>
+        private void AddToRecents()
+        {
+            (Window.GetWindow(this) as torriVan.formEncodage2)?.ActualiserRecents(fileSource);
+        }
     }
 }

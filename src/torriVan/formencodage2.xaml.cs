@@ -1233,7 +1233,7 @@ and a.dbZoneID=" + currentSearchCriterion.SearchedZoneID;
         }
 
         #region torriVan actions
-        private void ActualiserRecents(string stringToAdd = null)
+        public void ActualiserRecents(string stringToAdd = null)
         {
             if (stringToAdd != null)
             {
