@@ -36,16 +36,7 @@ namespace WPFCustomControls
         private void InitFiche(string header, DataSet existingDS, int position)
         {
             ficheHeader = header;
-            imgFileName.Source = (ImageSource)Application.Current.TryFindResource("docImage");
-            imgFileName.Width = 16;
-            imgFileName.Height = 16;
-            imgFileName.Margin = new Thickness(4, 0, 0, 0);
-            imgFileName.Visibility = Visibility.Collapsed;
-            StackPanel headerPanel = new StackPanel();
-            headerPanel.Orientation = Orientation.Horizontal;
-            headerPanel.Children.Add(ficheHeaderText);
-            headerPanel.Children.Add(imgFileName);
-            Header = headerPanel;
+            SetHeader(ficheHeaderText);
 
             SQL sql = new SQL("AlphaII", false);
             sql.CommandText = DbRecord.ZonesQuery(DbID) + DbRecord.ZonesOrder;

@@ -26,16 +26,7 @@ namespace WPFCustomControls
         {
             centralTable = SqlQueryGeneration.GetCentralTable(DbID, out coteColumn, out titleExpression);
 
-            imgFileName.Source = (ImageSource)Application.Current.TryFindResource("docImage");
-            imgFileName.Width = 16;
-            imgFileName.Height = 16;
-            imgFileName.Margin = new Thickness(4, 0, 0, 0);
-            imgFileName.Visibility = Visibility.Collapsed;
-            StackPanel headerPanel = new StackPanel();
-            headerPanel.Orientation = Orientation.Horizontal;
-            headerPanel.Children.Add(new TextBlock { Text = header });
-            headerPanel.Children.Add(imgFileName);
-            Header = headerPanel;
+            SetHeader(new TextBlock { Text = header });
 
             GridView columns = new GridView();
             columns.Columns.Add(new GridViewColumn { Header = "ID", DisplayMemberBinding = new Binding("id") });

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 
 namespace WPFCustomControls
 {
@@ -75,6 +76,21 @@ namespace WPFCustomControls
         public Dictionary<string, MessageBoxResult> CheckOnClose()
         {
             return Type == dbTabItemType.Requete ? CheckOnCloseRequete() : CheckOnCloseFiche();
+        }
+
+        /// <summary>L'en-tête de l'onglet : son texte suivi de l'icône qui montre qu'un fichier y est lié.</summary>
+        private void SetHeader(UIElement text)
+        {
+            imgFileName.Source = (ImageSource)Application.Current.TryFindResource("docImage");
+            imgFileName.Width = 16;
+            imgFileName.Height = 16;
+            imgFileName.Margin = new Thickness(4, 0, 0, 0);
+            imgFileName.Visibility = Visibility.Collapsed;
+            StackPanel headerPanel = new StackPanel();
+            headerPanel.Orientation = Orientation.Horizontal;
+            headerPanel.Children.Add(text);
+            headerPanel.Children.Add(imgFileName);
+            Header = headerPanel;
         }
 
         /// <summary>Le fichier enregistré rejoint les documents récents de la fenêtre.</summary>
