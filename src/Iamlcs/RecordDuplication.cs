@@ -36,7 +36,7 @@ namespace Iamlcs
                     {
                         continue;
                     }
-                    Dictionary<string, bool> columns = new Dictionary<string, bool>();
+                    Dictionary<string, bool> columns = new Dictionary<string, bool>(StringComparer.OrdinalIgnoreCase);
                     foreach (DataRow zone in tableZones)
                     {
                         foreach (string column in ZoneColumns(zone))

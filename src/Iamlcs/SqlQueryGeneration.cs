@@ -127,6 +127,11 @@ namespace Iamlcs
             if (!string.IsNullOrEmpty(c.SearchedZoneReferenceTable))
             {
                 condition = c.SearchedZoneCrossZone + " in (select " + c.SearchedZoneReferenceTable + "ID from " + c.SearchedZoneReferenceTable + " where " + condition + ")";
+                // xdCleIDrefTable désigne une ligne de la liste que nomme xdCleRefTable (comme DbRecord.TableQuery).
+                if (c.SearchedZoneCrossZone.EndsWith("IDrefTable", StringComparison.OrdinalIgnoreCase))
+                {
+                    condition += " and " + c.SearchedZoneCrossTable + "RefTable='" + c.SearchedZoneReferenceTable + "'";
+                }
             }
             if (c.SearchedZoneCrossTable == centralTable)
             {
@@ -141,7 +146,8 @@ namespace Iamlcs
             return centralTable + "ID in (" + rows + ")";
         }
 
-        /// <summary>Les critères des zones de la recherche en texte libre (vrai : zone indexée, faux : autre zone cherchée telle quelle) ; zones null : toutes les zones indexées.</summary>
+        /// <summary>Les critères des zones de la recherche en texte libre (vrai : zone indexée, faux : autre zone cherchée telle quelle) ; zones null ou
+        /// sans zone indexée (formEncodage2 n'en liste aucune quand toutes sont cochées) : toutes les zones indexées, plus les autres zones données.</summary>
         public static void GetPlainTextZones(string dbID, string centralTable, Dictionary<int, bool> zones,
             out List<SearchCriterionAdvanced> indexedZones, out List<SearchCriterionAdvanced> otherZones)
         {
@@ -161,13 +167,15 @@ left join dbTable as d on c.dbZoneIDdbTable=d.dbTableID
 LEFT join dbTable as e on b.dbTableIsSubTableOF=e.dbTableID
 where TABLE_NAME not like 'opc%' and "
                 + (zones == null ? "a.dbZoneHasWordsIndex>0 and a.dbZoneIsExcluded=0 and coalesce(d.dbTableDb, b.dbTableDb)=" + dbID
-                    : "a.dbZoneID in (" + string.Join(",", zones.Keys) + ")");
+                    : "(a.dbZoneID in (" + string.Join(",", zones.Keys) + ")" + (zones.ContainsValue(true) ? ""
+                        : " or a.dbZoneHasWordsIndex>0 and a.dbZoneIsExcluded=0 and coalesce(d.dbTableDb, b.dbTableDb)=" + dbID) + ")");
             indexedZones = new List<SearchCriterionAdvanced>();
             otherZones = new List<SearchCriterionAdvanced>();
             foreach (DataRow dr in sql.GetDataTable().Rows)
             {
                 SearchCriterionAdvanced criterion = ZoneCriterion(dr, centralTable);
-                if (zones == null || zones[Convert.ToInt32(dr["dbZoneID"])])
+                bool isIndexed;
+                if (zones == null || !zones.TryGetValue(Convert.ToInt32(dr["dbZoneID"]), out isIndexed) || isIndexed)
                 {
                     indexedZones.Add(criterion);
                 }

@@ -15,11 +15,12 @@ namespace WPFCustomControls
             SQL sql = new SQL("AlphaII", false);
             sql.CommandText = "select dbTableName from dbTable where dbTableDb=" + DbID + " and dbTableFinalField=1";
             string centralTable = sql.GetDataTable().Rows[0]["dbTableName"].ToString();
+            // Sans les zones des sous-tables : leurs lignes désignent une ligne de leur table croisée, pas la fiche ; elles ne sont pas copiées.
             sql.CommandText = @"select dbZoneIDdbField, dbZoneName, dbZoneName2, dbZoneTableName, dbZoneCrossName, dbTableName, dbTableIDField
                 from dbZone
                 inner join dbField on dbZone.dbZoneIDdbField=dbField.dbFieldID
                 inner join dbTable on dbZone.dbZoneIDdbTable=dbTable.dbTableID
-                where dbFieldDb=" + DbID;
+                where dbTableIsSubTableOF=0 and dbFieldDb=" + DbID;
             DataTable zones = sql.GetDataTable();
 
             DataSet copy = RecordDuplication.Copy(Record.ds, centralTable, zones, FieldsToDuplicate, newID, newCote, isadgParentID, Login);

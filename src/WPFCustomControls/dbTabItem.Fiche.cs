@@ -479,7 +479,7 @@ namespace WPFCustomControls
         private Dictionary<string, MessageBoxResult> CheckOnCloseFiche()
         {
             Dictionary<string, MessageBoxResult> answers = new Dictionary<string, MessageBoxResult>();
-            if (Record != null && RecordRules.Statements(Record.ds).Count > 0)
+            if (Record != null && Record.ds.HasChanges())
             {
                 MessageBoxResult answer = MessageBox.Show("La fiche « " + ficheHeaderText.Text + " » a des modifications qui ne sont pas dans la base. Voulez-vous les envoyer vers la base ?",
                     "dox@ML", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);

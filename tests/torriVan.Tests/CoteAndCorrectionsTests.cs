@@ -57,7 +57,8 @@ namespace torriVan.Tests
         {
             DataSet source = new DataSet();
             DataTable sdDpt = source.Tables.Add("sdDpt");
-            foreach (string column in new[] { "sdDptID", "sdDptCote", "sdDptTitre", "sdDptSource", "sdDptIDpdSpr", "sdDptIDIsadgParent", "sdDptAuthor" })
+            // A column's case may differ from its zone's name (sdAdrIdpgPay for sdAdrIDpgPay): sdDptSOURCE is still the zone sdDptSource.
+            foreach (string column in new[] { "sdDptID", "sdDptCote", "sdDptTitre", "sdDptSOURCE", "sdDptIDpdSpr", "sdDptIDIsadgParent", "sdDptAuthor" })
             {
                 sdDpt.Columns.Add(column);
             }

@@ -84,6 +84,17 @@ namespace torriVan.Tests
         }
 
         [Fact]
+        public void A_criterion_on_xdCle_keeps_to_the_entries_of_its_list()
+        {
+            Criterion cle = new Criterion { SearchedZoneName = "sdCleNom", SearchedZoneDbType = "nvarchar", SearchedZoneReferenceTable = "sdCle", SearchedZoneSubTable = "",
+                SearchedZoneCrossTable = "xdCle", SearchedZoneCrossZone = "xdCleIDrefTable", SearchedZoneCrossID = "xdCleIDsdDpt", SearchedText = "Liège" };
+            string statement = SqlQueryGeneration.GetSearchStatement("sdDpt", "sdDptCote", "sdDptTitre", null, null, null, new List<Group> { new Group { cle } }, null, null);
+            Parse(statement);
+            Assert.Contains("where (sdDptID in (select xdCleIDsdDpt from xdCle where xdCleIDrefTable in (select sdCleID from sdCle where sdCleNom like N'Liège') "
+                + "and xdCleRefTable='sdCle'))", statement);
+        }
+
+        [Fact]
         public void Fonds_numerisation_raw_query_and_filter_restrict_the_ids()
         {
             Group group = new Group { Titre("x") };
