@@ -1605,10 +1605,6 @@ and a.dbZoneID=" + currentSearchCriterion.SearchedZoneID;
         private void MovingToPosition(int movement)
         {
             dbTabItem CurrentTab = GlobalTC.SelectedItem as dbTabItem;
-            if (CurrentTab == null || CurrentTab.SourceLv == null)
-            {
-                return;
-            }
             DataView dv = CurrentTab.SourceLv.ItemsSource as DataView;
             DataTable dt = dv.ToTable();
             DataRow drCurrent = dt.Select("id=" + CurrentTab.dbRecordID)[0];
