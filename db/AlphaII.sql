@@ -34,7 +34,7 @@ create table suQuo (
 );
 create index IX_suQuo_suGen on suQuo(suQuoIDsuGen);
 
--- One row a day and employee: arrival, break start, break end, departure as text ("08:30:00").
+-- One row a day and employee: arrival, break start, break end, departure as text (ToLongTimeString: "08:30:00", "8:30:00 AM").
 create table horAir (
     horID int identity primary key,
     horIDsuGen int not null,
@@ -42,10 +42,10 @@ create table horAir (
     horMonth int not null,
     horDay int not null,
     horWeek int null,
-    horTime1 nvarchar(8) null,
-    horTime2 nvarchar(8) null,
-    horTime3 nvarchar(8) null,
-    horTime4 nvarchar(8) null
+    horTime1 nvarchar(20) null,
+    horTime2 nvarchar(20) null,
+    horTime3 nvarchar(20) null,
+    horTime4 nvarchar(20) null
 );
 create index IX_horAir_day on horAir(horIDsuGen, horYear, horMonth, horDay);
 
@@ -162,7 +162,7 @@ create table SyncJournal (
 );
 
 ------------------------------------------------------------------------------------------------
--- Reference lists (the zones' dbZoneTableName); Deprecated 1: corrected away, no longer proposed
+-- Reference lists (the zones' dbZoneTableName); Deprecated -1: corrected away, no longer proposed
 ------------------------------------------------------------------------------------------------
 create table pgPay (
     pgPayID int identity primary key,
@@ -277,7 +277,7 @@ create table sdAdr (
     sdAdrSuiteDepart nvarchar(200) null,
     sdAdrRueNBte nvarchar(200) null,
     sdAdrCpostVille nvarchar(100) null,
-    sdAdrIdpgPay int not null default 0,
+    sdAdrIDpgPay int not null default 0,
     sdAdrEmail nvarchar(200) null
 );
 
@@ -471,6 +471,7 @@ insert into dbZone(dbZoneID, dbZoneIDdbField, dbZoneIDdbTable, dbZoneOrderIndbFi
     (4, 4, 2, 1, 'spNomNomFamille', 'spNomPrenoms', 'Nom', 'spNom', 1, 0, 0, '', ''),
     (5, 4, 2, 2, 'ppFctNom', '', 'Fonction', 'ppFct', 0, 0, 0, '', ''),
     (6, 5, 3, 1, 'sdCleNom', '', N'Mot-clé', 'sdCle', 1, 0, 0, '', 'xdCleIDrefTable'),
+    (11, 5, 3, 2, 'spNomNomFamille', 'spNomPrenoms', 'Personne', 'spNom', 1, 0, 0, '', 'xdCleIDrefTable'),
     (7, 6, 1, 1, 'pdSprNom', '', 'Support', 'pdSpr', 0, 0, 0, '', ''),
     (8, 7, 1, 1, 'sdDptSource', '', 'Source', '', 1, 1, 0, '', ''),
     (9, 8, 1, 1, 'sdDptAuthor', '', N'Encodé par', '', 1, 0, 0, '', ''),
