@@ -10,11 +10,6 @@ namespace torriVan.ServiceReference1
         {
         }
         
-        public MailManagementClient(string endpointConfigurationName) : 
-                base(endpointConfigurationName)
-        {
-        }
-        
         public string[] DoOperations(string Operation, string Member, string SearchedText)
         {
             return base.Channel.DoOperations(Operation, Member, SearchedText);
