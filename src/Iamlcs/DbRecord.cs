@@ -154,13 +154,5 @@ namespace Iamlcs
                 new BinaryFormatter().Serialize(stream, this);
             }
         }
-
-        public static DbRecord Open(string fileName)
-        {
-            using (Stream stream = File.OpenRead(fileName))
-            {
-                return (DbRecord)new BinaryFormatter().Deserialize(stream);
-            }
-        }
     }
 }

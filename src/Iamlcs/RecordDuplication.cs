@@ -78,6 +78,11 @@ namespace Iamlcs
                 string refTableColumn = table.TableName + "RefTable";
                 foreach (DataRow sourceRow in table.Rows)
                 {
+                    // Une entrée supprimée (pas encore envoyée) n'est pas copiée.
+                    if (sourceRow.RowState == DataRowState.Deleted)
+                    {
+                        continue;
+                    }
                     IEnumerable<DataRow> rowZones = tableZones;
                     if (table.Columns.Contains(refTableColumn))
                     {

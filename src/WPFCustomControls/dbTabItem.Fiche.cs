@@ -465,16 +465,6 @@ namespace WPFCustomControls
             AddToRecents();
         }
 
-        private void OpenFiche(string fileName)
-        {
-            Record = DbRecord.Open(fileName);
-            dbRecordID = Record.RecordID;
-            ShowFiche();
-            fileSource = fileName;
-            imgFileName.Visibility = Visibility.Visible;
-            imgFileName.ToolTip = fileName;
-        }
-
         /// <summary>Modifications non envoyées : Oui les envoie (Annuler si l'envoi échoue), Non les abandonne, Annuler garde l'onglet.</summary>
         private Dictionary<string, MessageBoxResult> CheckOnCloseFiche()
         {

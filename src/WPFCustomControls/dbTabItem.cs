@@ -69,7 +69,7 @@ namespace WPFCustomControls
 
         public void openBF(string fileName)
         {
-            if (Type == dbTabItemType.Requete) OpenRequete(fileName); else OpenFiche(fileName);
+            OpenRequete(fileName);
         }
 
         /// <summary>Oui/Non/Annuler de l'onglet à la fermeture ; Annuler garde la fenêtre ouverte.</summary>

@@ -53,7 +53,7 @@ namespace torriVan.Tests
         }
 
         [Fact]
-        public void Copy_keeps_only_the_fields_to_duplicate_under_the_new_id()
+        public void Copy_keeps_only_the_fields_to_duplicate_under_the_new_id_and_skips_deleted_entries()
         {
             DataSet source = new DataSet();
             DataTable sdDpt = source.Tables.Add("sdDpt");
@@ -70,6 +70,10 @@ namespace torriVan.Tests
             }
             xdCle.Rows.Add("100", "10", "sdCle", "7");
             xdCle.Rows.Add("101", "10", "spNom", "8");
+            xdCle.Rows.Add("102", "10", "spNom", "9");
+            source.AcceptChanges();
+            // An entry deleted but not yet sent is not copied.
+            xdCle.Rows[2].Delete();
             DataTable zones = Zones(
                 new[] { "1", "sdDptCote", "", "", "", "sdDpt", "" },
                 new[] { "2", "sdDptTitre", "", "", "", "sdDpt", "" },

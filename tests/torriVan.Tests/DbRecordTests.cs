@@ -42,7 +42,12 @@ namespace torriVan.Tests
             try
             {
                 record.Save(file);
-                DbRecord opened = DbRecord.Open(file);
+                DbRecord opened;
+                using (Stream stream = File.OpenRead(file))
+                {
+                    // as formEncodage2.openBinaryFormat reads a .daf file
+                    opened = (DbRecord)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(stream);
+                }
                 Assert.Equal("7", opened.RecordID);
                 Assert.Equal(new[] { "Dupont", "Durand", "Martin" }, opened.ds.Tables["xdRsp"].AsEnumerable().Select(r => r["spNomNomFamille"].ToString()));
                 Assert.Equal(new DateTime(2024, 3, 1), opened.ds.Tables["sdDpt"].Rows[0]["sdDptDtCreation"]);
