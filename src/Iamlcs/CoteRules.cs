@@ -30,16 +30,24 @@ namespace Iamlcs
             return cote;
         }
 
-        /// <summary>Le texte qui refuse la cote (vide ou déjà prise), null si elle est libre.</summary>
-        public static string CheckCote(string cote, IEnumerable<string> takenCotes)
+        /// <summary>
+        /// Le texte qui refuse la cote (vide ou déjà prise), null si elle est libre ; mustExist : la cote d'une fiche
+        /// existante, refusée (vide ou qu'aucune fiche ne porte) sinon.
+        /// </summary>
+        public static string CheckCote(string cote, IEnumerable<string> takenCotes, bool mustExist = false)
         {
             if (cote == null || cote.Trim().Length == 0)
             {
                 return "Veuillez saisir une cote.";
             }
-            if (takenCotes.Any(c => string.Equals(c.Trim(), cote.Trim(), StringComparison.OrdinalIgnoreCase)))
+            bool taken = takenCotes.Any(c => string.Equals(c.Trim(), cote.Trim(), StringComparison.OrdinalIgnoreCase));
+            if (taken && !mustExist)
             {
                 return "La cote « " + cote.Trim() + " » est déjà attribuée.";
+            }
+            if (!taken && mustExist)
+            {
+                return "Aucune fiche ne porte la cote « " + cote.Trim() + " ».";
             }
             return null;
         }

@@ -25,6 +25,14 @@ namespace torriVan.Tests
         }
 
         [Fact]
+        public void CheckCote_of_an_existing_record_accepts_only_a_cote_a_record_carries()
+        {
+            Assert.Equal("Veuillez saisir une cote.", CoteRules.CheckCote("", new string[0], true));
+            Assert.Equal("Aucune fiche ne porte la cote « AML 1/2 ».", CoteRules.CheckCote("AML 1/2 ", new[] { "AML 1" }, true));
+            Assert.Null(CoteRules.CheckCote(" AML 1", new[] { "aml 1" }, true));
+        }
+
+        [Fact]
         public void DefaultParent_is_the_longest_cote_starting_the_new_one_at_a_separator()
         {
             DataTable candidates = new DataTable();
