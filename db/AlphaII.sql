@@ -3,7 +3,7 @@
 -- statements name, and the few rows without which it cannot start.
 -- Booleans are int: -1/0 (suGenActif) or 1/0 (the metadata flags), as the program compares them.
 -- Ids of central tables and news are not identity: they come from riMax (or max + 1 for suGen).
--- Login of the seeded user: password 'torrivan'.
+-- Logins of the seeded users: password 'torrivan' (user 39, employee), 'direction' (user 40, direction).
 -- File in UTF-8 (sqlcmd -f 65001 -i AlphaII.sql).
 
 create database AlphaII collate French_CI_AS; -- the code mixes the case of names (acTus/actus, Indic/indIC)
@@ -408,6 +408,9 @@ go
 insert into suGen(suGenID, suGenFirstName, suGenName, suGenInitiales, suGenHoraire, suGenHebdo, suGenDirection, suGenGrp, suGenEncodageLevel, suGenActif)
 values (39, 'Admin', 'torriVan', 'TV', 'torrivan', 40, 0, 1, 1, -1);
 insert into suQuo(suQuoIDsuGen) values (39);
+-- A direction user: "Pointage" opens formPointageAdmin, which lists the employees (39).
+insert into suGen(suGenID, suGenFirstName, suGenName, suGenInitiales, suGenHoraire, suGenHebdo, suGenDirection, suGenGrp, suGenEncodageLevel, suGenActif)
+values (40, 'Direction', 'torriVan', 'DIR', 'direction', 0, 1, 0, 0, -1);
 
 insert into cgsTyp(cgsTypID, cgsTypTexte, cgsTypImage) values
     (1, N'Congé', 'conge'),
@@ -419,9 +422,29 @@ insert into cgsTyp(cgsTypID, cgsTypTexte, cgsTypImage) values
     (7, N'Formation', 'formation'),
     (10, N'Rectification par le chef de section', 'rectification');
 
-insert into riMax(riMaxIDsdDpt, riMaxIDsdAdr, riMaxIDstGen, riMaxIDtoGen, riMaxIDacTus) values (0, 0, 0, 0, 0);
+insert into riMax(riMaxIDsdDpt, riMaxIDsdAdr, riMaxIDstGen, riMaxIDtoGen, riMaxIDacTus) values (2, 0, 3, 0, 0);
 
 insert into nwLtr(nwLtrID) values (1);
+
+-- Types and exhibitions of the news (newsletter window).
+insert into acTca(acTcaNom) values (N'Acquisition'), (N'Événement');
+insert into exPos(exposTitre) values (N'Affiches de théâtre'), (N'Cent ans de scène');
+
+-- Countries of the addresses and persons (pgPayNomFr in lower case).
+insert into pgPay(pgPayNomFr, pgPayPfx) values ('belgique', 'B'), ('france', 'F'), ('pays-bas', 'NL');
+
+-- Two archive records that may be one (Doublons: one group to regroup) and three performances that may be
+-- one creation and its reprises (Créations: one group); riMax above holds their last ids.
+insert into sdDpt(sdDptID, sdDptCote, sdDptTitre) values
+    (1, 'AML 0001', N'Programme de La Cerisaie, 1998'),
+    (2, 'AML 0002', N'Programme La Cerisaie (1998)');
+insert into sdDbl(sdDblGroupID, sdDlbCote, sdDblConfirmed) values (1, 'AML 0001', 0), (1, 'AML 0002', 0);
+
+insert into stGen(stGenID, stGenTitre, stGenSaison) values
+    (1, N'La Cerisaie', '1998-1999'),
+    (2, N'La Cerisaie', '2001-2002'),
+    (3, N'La Cerisaie', '2005-2006');
+insert into crGrp(crGrpLevel, crGrpIDstGen) values (80, '1,2,3');
 
 insert into dbDBase(dbDBaseID, dbDBaseNom, dbDBaseInitiale) values
     (2, 'Archives', 'ARC'),

@@ -1,6 +1,7 @@
-// Stand-in for the MailManagement SOAP service (IMailManagement.DoOperations), on the data of AmlServer.xml
-// (newsletter in preparation, readers of the registry, loans), kept in the program's folder.
+// Stand-in for the MailManagement SOAP service (IMailManagement.DoOperations): the newsletter in preparation from the
+// AlphaII database (App.config), readers of the registry and loans from AmlServer.xml, kept in the program's folder.
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
@@ -28,9 +29,10 @@ namespace AmlServer
             string[] answer;
             switch (Operation + " " + Member)
             {
-                // la newsletter en préparation
+                // la newsletter en préparation : la ligne de nwLtr sans date
                 case "Get Newsletter":
-                    return new[] { data.Root.Element("Newsletter").Attribute("Last").Value };
+                    DataTable preparation = Program.Query("select top(1) nwLtrID from nwLtr where nwLtrYear is null order by nwLtrID");
+                    return new[] { preparation.Rows.Count > 0 ? preparation.Rows[0]["nwLtrID"].ToString() : "" };
                 // Get : les lecteurs du registre (le stand-in n'a pas de registre du jour : tous) ; "Nom (email)"
                 case "Get Registry":
                     return Readers(r => true);
