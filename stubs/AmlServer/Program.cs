@@ -3,13 +3,13 @@
 // newsletter pages, list of mails and record previews read from the AlphaII database (connection string AlphaII of
 // App.config, the program's database), and the synchronisation listener. Plain pages.
 using System;
-using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using System.Net;
 using System.ServiceModel;
 using System.Text;
+using Iamlcs;
 using torriVan.ServiceReference1;
 
 namespace AmlServer
@@ -80,32 +80,23 @@ namespace AmlServer
             }
         }
 
-        /// <summary>Les lignes d'une instruction sur la base AlphaII ; values : les paramètres @p0, @p1...</summary>
-        public static DataTable Query(string statement, params object[] values)
+        /// <summary>Les lignes d'une instruction sur la base AlphaII, par la classe SQL du programme (les erreurs remontent).</summary>
+        public static DataTable Query(string statement)
         {
-            DataTable table = new DataTable();
-            using (SqlDataAdapter adapter = new SqlDataAdapter(statement, ConfigurationManager.ConnectionStrings["AlphaII"].ConnectionString))
-            {
-                for (int i = 0; i < values.Length; i++)
-                {
-                    adapter.SelectCommand.Parameters.AddWithValue("@p" + i, values[i]);
-                }
-                adapter.Fill(table);
-            }
-            return table;
+            return new SQL("AlphaII", false) { CommandText = statement }.GetDataTable();
         }
 
         /// <summary>Une newsletter : son édito, puis le titre et le texte des actualités qu'elle porte (ActusIDnwLtrToSend) ; null si elle n'existe pas.</summary>
         static string NewsletterPage(int id)
         {
-            DataTable newsletter = Query("select nwLtrEdito from nwLtr where nwLtrID=@p0", id);
+            DataTable newsletter = Query("select nwLtrEdito from nwLtr where nwLtrID=" + id);
             if (newsletter.Rows.Count == 0)
             {
                 return null;
             }
             StringBuilder body = new StringBuilder(Paragraph(newsletter.Rows[0]["nwLtrEdito"].ToString()));
-            foreach (DataRow actu in Query("select acTusTitre, acTusBref from acTus where ActusIDnwLtrToSend=@p0"
-                + " order by acTusAnnee desc, acTusMois desc, acTusJour desc, acTusID desc", id).Rows)
+            foreach (DataRow actu in Query("select acTusTitre, acTusBref from acTus where ActusIDnwLtrToSend=" + id
+                + " order by acTusAnnee desc, acTusMois desc, acTusJour desc, acTusID desc").Rows)
             {
                 body.Append("<h2>" + WebUtility.HtmlEncode(actu["acTusTitre"].ToString()) + "</h2>" + Paragraph(actu["acTusBref"].ToString()));
             }
@@ -129,13 +120,13 @@ namespace AmlServer
         /// <summary>Une fiche : les champs de sa ligne dans la table centrale de sa base (dbTable, dbTableFinalField=1) ; null si elle n'existe pas.</summary>
         static string RecordPage(int db, int id)
         {
-            DataTable central = Query("select dbTableName from dbTable where dbTableDb=@p0 and dbTableFinalField=1", db);
+            DataTable central = Query("select dbTableName from dbTable where dbTableDb=" + db + " and dbTableFinalField=1");
             if (central.Rows.Count == 0)
             {
                 return null;
             }
             string table = central.Rows[0]["dbTableName"].ToString();
-            DataTable record = Query("select * from " + table + " where " + table + "ID=@p0", id);
+            DataTable record = Query("select * from " + table + " where " + table + "ID=" + id);
             if (record.Rows.Count == 0)
             {
                 return null;
