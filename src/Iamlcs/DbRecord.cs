@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 namespace Iamlcs
@@ -12,7 +14,7 @@ namespace Iamlcs
     /// la table centrale (dbTableFinalField=1) par son id (&lt;table&gt;ID), les tables croisées par leur lien vers elle
     /// (dbTableIDField, à défaut &lt;table&gt;ID&lt;table centrale&gt;), les sous-tables (dbTableIsSubTableOF) par leur lien
     /// vers les lignes de leur table croisée. Chaque table a ses propres colonnes et, jointes, les colonnes affichées
-    /// (dbZoneName, dbZoneName2) des listes de référence de ses zones. Sérialisable : les fichiers .daf (BinaryFormatter).
+    /// (dbZoneName, dbZoneName2) des listes de référence de ses zones. Sérialisable : les fichiers .daf (BinaryFormatter, lus avec DbRecordBinder).
     /// </summary>
     [Serializable]
     public class DbRecord
@@ -153,6 +155,22 @@ namespace Iamlcs
             {
                 new BinaryFormatter().Serialize(stream, this);
             }
+        }
+    }
+
+    /// <summary>Les seuls types d'un fichier .daf : la fiche et son DataSet (Mono y joint une Version). Un autre type est refusé à la lecture.</summary>
+    public class DbRecordBinder : SerializationBinder
+    {
+        private static readonly Type[] Types = { typeof(DbRecord), typeof(DataSet), typeof(SerializationFormat), typeof(SchemaSerializationMode), typeof(Version) };
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Types.FirstOrDefault(t => t.FullName == typeName && t.Assembly.GetName().Name == new AssemblyName(assemblyName).Name);
+            if (type == null)
+            {
+                throw new SerializationException("Type refusé dans un fichier .daf : " + typeName);
+            }
+            return type;
         }
     }
 }

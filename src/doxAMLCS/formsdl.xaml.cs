@@ -88,7 +88,7 @@ namespace torriVan
         {
             if (SearchedCoteTextBox.Text.Length > 0)
             {
-                AddLoan("('" + SearchedCoteTextBox.Text + "')");
+                AddLoan("('" + SearchedCoteTextBox.Text.Replace("'", "''") + "')");
             }
         }
 
@@ -132,7 +132,7 @@ namespace torriVan
                 for (int i = 0; i < CotesListView.SelectedItems.Count; i++)
                 {
                     DataRowView view = (DataRowView)CotesListView.SelectedItems[i];
-                    sb.Append("('" + view["sdDptCote"].ToString() + "')");
+                    sb.Append("('" + view["sdDptCote"].ToString().Replace("'", "''") + "')");
                     if (i < CotesListView.SelectedItems.Count - 1)
                     {
                         sb.Append(",");

@@ -1095,6 +1095,7 @@ and a.dbZoneID=" + currentSearchCriterion.SearchedZoneID;
             {
                 #region handle .daf
                 BinaryFormatter bf = new BinaryFormatter();
+                bf.Binder = new DbRecordBinder();
 
                 using (System.IO.Stream openFileStream = System.IO.File.OpenRead(filename))
                 {

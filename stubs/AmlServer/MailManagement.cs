@@ -48,16 +48,16 @@ namespace AmlServer
                     return YearLoans(l => l.Attribute("Email").Value == SearchedText);
                 case "GetByCote Loan":
                     return YearLoans(l => l.Attribute("Cote").Value.StartsWith(SearchedText, StringComparison.OrdinalIgnoreCase));
-                // Add "email$('cote'),('cote')", Remove "email$cote" : "ok" ou le texte de l'erreur
+                // Add "email$('cote'),('cote')" (apostrophe d'une cote doublée), Remove "email$cote" : "ok" ou le texte de l'erreur
                 case "Add Loan":
                     string[] add = SearchedText.Split(new[] { '$' }, 2);
                     if (!data.Root.Elements("Reader").Any(r => r.Attribute("Email").Value == add[0]))
                     {
                         return new[] { "Lecteur inconnu : " + add[0] };
                     }
-                    foreach (Match cote in Regex.Matches(add[1], @"\('(.*?)'\)"))
+                    foreach (Match cote in Regex.Matches(add[1], @"\('((?:[^']|'')*)'\)"))
                     {
-                        data.Root.Add(new XElement("Loan", new XAttribute("Email", add[0]), new XAttribute("Cote", cote.Groups[1].Value),
+                        data.Root.Add(new XElement("Loan", new XAttribute("Email", add[0]), new XAttribute("Cote", cote.Groups[1].Value.Replace("''", "'")),
                             new XAttribute("Date", DateTime.Today.ToString("yyyy-MM-dd"))));
                     }
                     answer = new[] { "ok" };

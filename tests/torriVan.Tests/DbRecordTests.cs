@@ -2,6 +2,8 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using Iamlcs;
 using Xunit;
 
@@ -46,7 +48,16 @@ namespace torriVan.Tests
                 using (Stream stream = File.OpenRead(file))
                 {
                     // as formEncodage2.openBinaryFormat reads a .daf file
-                    opened = (DbRecord)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(stream);
+                    opened = (DbRecord)new BinaryFormatter { Binder = new DbRecordBinder() }.Deserialize(stream);
+                }
+                using (Stream stream = File.Create(file))
+                {
+                    new BinaryFormatter().Serialize(stream, new System.Collections.ArrayList { "7" });
+                }
+                using (Stream stream = File.OpenRead(file))
+                {
+                    // a file that holds anything but a record is refused
+                    Assert.Throws<SerializationException>(() => new BinaryFormatter { Binder = new DbRecordBinder() }.Deserialize(stream));
                 }
                 Assert.Equal("7", opened.RecordID);
                 Assert.Equal(new[] { "Dupont", "Durand", "Martin" }, opened.ds.Tables["xdRsp"].AsEnumerable().Select(r => r["spNomNomFamille"].ToString()));
