@@ -15,17 +15,26 @@ namespace torriVan.Properties
             }
         }
 
+        /// <summary>Enregistré chiffré pour l'utilisateur de Windows (DPAPI) ; une valeur enregistrée en clair auparavant est lue telle quelle.</summary>
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]
         public string pwdTorecall
         {
             get
             {
-                return ((string)(this["pwdTorecall"]));
+                string value = ((string)(this["pwdTorecall"]));
+                try
+                {
+                    return global::System.Text.Encoding.UTF8.GetString(global::System.Security.Cryptography.ProtectedData.Unprotect(global::System.Convert.FromBase64String(value), null, global::System.Security.Cryptography.DataProtectionScope.CurrentUser));
+                }
+                catch (global::System.Exception ex) when (ex is global::System.FormatException || ex is global::System.Security.Cryptography.CryptographicException)
+                {
+                    return value;
+                }
             }
             set
             {
-                this["pwdTorecall"] = value;
+                this["pwdTorecall"] = value.Length > 0 ? global::System.Convert.ToBase64String(global::System.Security.Cryptography.ProtectedData.Protect(global::System.Text.Encoding.UTF8.GetBytes(value), null, global::System.Security.Cryptography.DataProtectionScope.CurrentUser)) : value;
             }
         }
 
