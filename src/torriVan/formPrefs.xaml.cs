@@ -19,6 +19,9 @@ namespace torriVan
     /// </summary>
     public partial class formPrefs : Window
     {
+        private const string UsersListQuery = "select 0 as id, '<nouveau>' as nom\r\n                union\r\n                select sugenId as id,suGenName + ' ' + suGenFirstName + ' (' + cast(sugenId as nvarchar(10)) + ')' as nom\r\n                from suGen\r\n                where len(suGenName)>0 and suGenID not in (39,1121)\r\n                order by nom";
+        private static EventHandler formSelLayoutUpdated;
+
         public formPrefs()
         {
             InitializeComponent();
@@ -38,7 +41,7 @@ namespace torriVan
                 tabAdmin.Visibility = Visibility.Collapsed;
             else
             {
-                mySQL.CommandText = "select 0 as id, '<nouveau>' as nom\r\n                union\r\n                select sugenId as id,suGenName + ' ' + suGenFirstName + ' (' + cast(sugenId as nvarchar(10)) + ')' as nom\r\n                from suGen\r\n                where len(suGenName)>0 and suGenID not in (39,1121)\r\n                order by nom";
+                mySQL.CommandText = UsersListQuery;
                 DataTable usersList = mySQL.GetDataTable();
                 UsersListCB.ItemsSource = usersList.DefaultView;
 
@@ -246,7 +249,8 @@ namespace torriVan
                     (formSel.FindName(button.Key) as Button).Visibility = button.Value.ToVisibility();
                 }
 
-                formSel.LayoutUpdated += ((object sender2, EventArgs args) =>
+                formSel.LayoutUpdated -= formSelLayoutUpdated;
+                formSel.LayoutUpdated += formSelLayoutUpdated = ((object sender2, EventArgs args) =>
                     {
                         formSel.Left = System.Windows.SystemParameters.WorkArea.Width - formSel.ActualWidth;
                     });
@@ -414,6 +418,8 @@ namespace torriVan
                     mySQL.DoDIU(true,"0");
                     MessageBox.Show("Utilisateur modifié");
                 }
+                mySQL.CommandText = UsersListQuery;
+                UsersListCB.ItemsSource = mySQL.GetDataTable().DefaultView;
                 UsersListCB.SelectedValue = 0;
                 AdjustUserForm();
             }
@@ -440,7 +446,7 @@ namespace torriVan
 
         private void AdjustUserForm()
         {
-            if (UsersListCB.SelectedValue.ToString() != "0")
+            if (UsersListCB.SelectedValue != null && UsersListCB.SelectedValue.ToString() != "0")
             {
                 Iamlcs.SQL mySQL = new Iamlcs.SQL("AlphaII", false);
                 mySQL.CommandText = "select suGenID, suGenFirstName, suGenName,suGenHoraire,suGenActif,suGenGrp,suGenEncodageLevel from suGen where sugenid = " + UsersListCB.SelectedValue.ToString();

@@ -1315,7 +1315,7 @@ and a.dbZoneID=" + currentSearchCriterion.SearchedZoneID;
                 {
                     bindingListView = VisualTreeHelper.GetParent(bindingListView);
                 }
-                if (activeTI.Type == dbTabItemType.Fiche && bindingListView is System.Windows.Controls.ListView)
+                if (activeTI != null && activeTI.Type == dbTabItemType.Fiche && bindingListView is System.Windows.Controls.ListView)
                 {
                     System.Windows.Controls.ListView scbr = bindingListView as System.Windows.Controls.ListView;
                     dbDockPanelWithListView panel = scbr.Parent as dbDockPanelWithListView;
@@ -1606,6 +1606,10 @@ and a.dbZoneID=" + currentSearchCriterion.SearchedZoneID;
         private void MovingToPosition(int movement)
         {
             dbTabItem CurrentTab = GlobalTC.SelectedItem as dbTabItem;
+            if (CurrentTab == null || CurrentTab.SourceLv == null)
+            {
+                return;
+            }
             DataView dv = CurrentTab.SourceLv.ItemsSource as DataView;
             DataTable dt = dv.ToTable();
             DataRow drCurrent = dt.Select("id=" + CurrentTab.dbRecordID)[0];
@@ -1658,7 +1662,7 @@ and a.dbZoneID=" + currentSearchCriterion.SearchedZoneID;
                         RequeteTab = GlobalTC.SelectedItem as dbTabItem;
 
                         RequeteTab.executeSearch(null, null, null, "select stGenID from stGen where stGenID in (" + cotes + ")", null);
-                        Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
+                        Mouse.OverrideCursor = null;
                     }
                 }
             }

@@ -34,7 +34,8 @@ namespace torriVan
                 startDateDP.BlackoutDates.Add(new CalendarDateRange(new DateTime(Convert.ToInt32(dr["cgsOffYear"]), Convert.ToInt32(dr["cgsOffMonth"]), Convert.ToInt32(dr["cgsOffDay"])), new DateTime(Convert.ToInt32(dr["cgsOffYear"]), Convert.ToInt32(dr["cgsOffMonth"]), Convert.ToInt32(dr["cgsOffDay"]))));
                 endDateDP.BlackoutDates.Add(new CalendarDateRange(new DateTime(Convert.ToInt32(dr["cgsOffYear"]), Convert.ToInt32(dr["cgsOffMonth"]), Convert.ToInt32(dr["cgsOffDay"])), new DateTime(Convert.ToInt32(dr["cgsOffYear"]), Convert.ToInt32(dr["cgsOffMonth"]), Convert.ToInt32(dr["cgsOffDay"]))));
             }
-            startDateDP.SelectedDate = DateTime.Today;
+            if (!startDateDP.BlackoutDates.Contains(DateTime.Today))
+                startDateDP.SelectedDate = DateTime.Today;
             startDateDP.DisplayDateStart = DateTime.Today.Subtract(TimeSpan.FromDays(60));
             endDateDP.DisplayDateStart = DateTime.Today;
             for (int i = 1; i < 60; i++)
@@ -63,6 +64,7 @@ namespace torriVan
             tbPointageComment.FontStyle = FontStyles.Normal;
             tbPointageComment.Foreground = Brushes.Black;
             tbPointageComment.Text = "";
+            tbPointageComment.GotFocus -= tbPointageComment_GotFocus;
         }
 
         private void bilanButton_Click(object sender, RoutedEventArgs e)
@@ -189,7 +191,8 @@ namespace torriVan
         // si écriture manuelle, ne contient que des chiffres
         private void tbPointageMinutes_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            if ((e.Key < Key.D0 || e.Key > Key.D9) && (e.Key < Key.NumPad0 || e.Key > Key.NumPad9) && e.Key != Key.LeftShift && e.Key != Key.RightShift && e.Key!=Key.CapsLock)
+            if ((e.Key < Key.D0 || e.Key > Key.D9) && (e.Key < Key.NumPad0 || e.Key > Key.NumPad9) && e.Key != Key.LeftShift && e.Key != Key.RightShift && e.Key!=Key.CapsLock
+                && e.Key != Key.Back && e.Key != Key.Delete && e.Key != Key.Tab && (e.Key < Key.Left || e.Key > Key.Down))
             {
                 MessageBox.Show("Cette zone ne peut contenir que des chiffres.");
                 e.Handled = true;
@@ -208,6 +211,7 @@ namespace torriVan
                  else
                  {
                     signatureChefSection.Visibility = Visibility.Hidden;
+                    validationButton.IsEnabled = true;
                  }
             }
         }
@@ -216,6 +220,7 @@ namespace torriVan
         {
             if(signatureChefSection.Password == "PASSWORD_PLACEHOLDER"){
                 hours.IsEditable = true;
+                validationButton.IsEnabled = true;
             }
             else
             {
