@@ -202,7 +202,7 @@ namespace torriVan
             Mouse.OverrideCursor = Cursors.Wait;
             this.TVEmployees.Items.Clear();
             fillTreeview(annees.SelectedValue.ToString());
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
     }
 }

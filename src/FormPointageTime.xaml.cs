@@ -46,8 +46,8 @@ namespace torriVan
                 bilanDelAnnee.Foreground = Brushes.Green;
             }
 
-            bilanDelAnnee.Content = "Bilan année " + year.ToString() + " : " + (yearReport.TimeDifference.Days * 24 + yearReport.TimeDifference.Hours).ToString() 
-                + "h" + yearReport.TimeDifference.Minutes.ToString() + "min";
+            bilanDelAnnee.Content = "Bilan année " + year.ToString() + " : " + (yearReport.TimeDifference < TimeSpan.Zero ? "-" : "") + (yearReport.TimeDifference.Duration().Days * 24 + yearReport.TimeDifference.Duration().Hours).ToString() 
+                + "h" + yearReport.TimeDifference.Duration().Minutes.ToString() + "min";
 
             drawMonthCalendar(month);
 
@@ -365,7 +365,7 @@ namespace torriVan
                 bilanDuMois.Foreground = Brushes.Green;
             }
 
-            bilanDuMois.Content = "Bilan du mois : " + (monthReport.TimeDifference.Days * 24 + monthReport.TimeDifference.Hours).ToString() + "h" + monthReport.TimeDifference.Minutes.ToString() + "min";
+            bilanDuMois.Content = "Bilan du mois : " + (monthReport.TimeDifference < TimeSpan.Zero ? "-" : "") + (monthReport.TimeDifference.Duration().Days * 24 + monthReport.TimeDifference.Duration().Hours).ToString() + "h" + monthReport.TimeDifference.Duration().Minutes.ToString() + "min";
             drawFastMoveSelectors(year, monthInt);
         }
 

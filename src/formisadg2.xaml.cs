@@ -45,7 +45,7 @@ namespace torriVan
 
         private void ExportBtn_Click(object sender, RoutedEventArgs e)
         {
-            IsadgDBElement FondsItem = GridIsadg.ElmtsTV.Items.GetItemAt(0) as IsadgDBElement;
+            IsadgDBElement FondsItem = GridIsadg.ElmtsTV.Items.Count > 0 ? GridIsadg.ElmtsTV.Items.GetItemAt(0) as IsadgDBElement : null;
             if (FondsItem != null)
             {
                 var SFD = new System.Windows.Forms.SaveFileDialog();

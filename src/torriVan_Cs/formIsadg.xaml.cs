@@ -44,6 +44,8 @@ namespace torriVan
                 var folsfound = Directory.GetDirectories(FondsFolder).Select(str => str = str.Replace(FondsFolder + "\\", "")).OrderBy(str=>str).ToList();
 
                 FoldersListBox.ItemsSource = folsfound;
+                FoldersListBox.DisplayMemberPath = "";
+                FoldersListBox.SelectedValuePath = "";
                 FoldersListBox.SelectionMode = System.Windows.Controls.SelectionMode.Single;
                 DeleteMissingFoldersButton.Visibility = Visibility.Collapsed;
                 OpenFolderButton.Visibility = Visibility.Visible;
@@ -115,7 +117,7 @@ namespace torriVan
             {
                 Excel.Application XlFile = new Excel.Application();
                 XlFile.Visible = false;
-                Excel._Workbook workbook = XlFile.Workbooks.Open(Path.Combine(Element.LinkedDirectory.FullName, "Isadg.xlsx"));
+                Excel._Workbook workbook = null;
 
 
                 int sheetn = 1;
@@ -123,6 +125,7 @@ namespace torriVan
                 var tbi = new TabItem();
                 try
                 {
+                    workbook = XlFile.Workbooks.Open(Path.Combine(Element.LinkedDirectory.FullName, "Isadg.xlsx"));
                     TabControlTsadg.Tag = Element;
                     while (sheetn <= workbook.Sheets.Count)
                     {
@@ -264,7 +267,7 @@ namespace torriVan
                 }
                 finally
                 {
-                    workbook.Close();
+                    workbook?.Close();
                     XlFile.Quit();
                 }
             }
@@ -288,13 +291,15 @@ namespace torriVan
         private void Save()
         {
             //Sauvegarde dans le Xlsx
+            Excel.Application XlFile = null;
+            Excel._Workbook workbook = null;
             try
             {
                 var ie = (IsadgElement)TabControlTsadg.Tag;
                 Mouse.OverrideCursor = Cursors.Wait;
-                Excel.Application XlFile = new Excel.Application();
+                XlFile = new Excel.Application();
                 XlFile.Visible = false;
-                Excel._Workbook workbook = XlFile.Workbooks.Open(Path.Combine(ie.LinkedDirectory.FullName, "Isadg.xlsx"));
+                workbook = XlFile.Workbooks.Open(Path.Combine(ie.LinkedDirectory.FullName, "Isadg.xlsx"));
                 //On parcourt les items des Tabs
                 foreach (TabItem ti in TabControlTsadg.Items)
                 {
@@ -318,10 +323,13 @@ namespace torriVan
                 //On gère le problème de l'isComplete
                 ie.ReevaluateIsComplete();
 
-                Mouse.OverrideCursor = Cursors.Arrow;
+                Mouse.OverrideCursor = null;
             }
             catch (Exception exp)
             {
+                workbook?.Close(false);
+                XlFile?.Quit();
+                Mouse.OverrideCursor = null;
                 System.Windows.MessageBox.Show("Informations non sauvegardées ! " + exp.Message);
             }
         }
@@ -353,7 +361,7 @@ namespace torriVan
         {
             IsadgElement Element;
             Element = (IsadgElement)ExplorerTv.SelectedItem;
-            if (e.Key == Key.Delete)
+            if (e.Key == Key.Delete && Element != null)
             {
                 DeleteElement(Element);
             }

@@ -34,7 +34,7 @@ namespace torriVan
                 Border b = FieldPanel(r);
                 this.ContentWP.Children.Add(b);
             }
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
 
         public Border FieldPanel(DataRow row)
