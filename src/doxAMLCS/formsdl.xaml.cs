@@ -33,13 +33,20 @@ namespace torriVan
 
         public async System.Threading.Tasks.Task GetUsers()
         {
-            UsersListView.ItemsSource = FalseStringsForLoading;
-            string[] users = await client.DoOperationsAsync("Get", "Registry", "torriVan");
-            UsersListView.ItemsSource = users.ToList();
-            UsersListView.Visibility = Visibility.Visible;
+            try
+            {
+                UsersListView.ItemsSource = FalseStringsForLoading;
+                string[] users = await client.DoOperationsAsync("Get", "Registry", "torriVan");
+                UsersListView.ItemsSource = users.ToList();
+                UsersListView.Visibility = Visibility.Visible;
+            }
+            catch (Exception ex)
+            {
+                _ = MessageBox.Show("Erreur " + ex.Message);
+            }
         }
 
-        private void UsersListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private async void UsersListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (UsersListView.SelectedItem != null)
             {
@@ -51,7 +58,7 @@ namespace torriVan
                     UserName = userparts[0].Trim();
                     UserEmail = userparts[1].Replace(")", "").Trim();
                     UserNameLabel.Content = "pour " + UserName;
-                    _ = GetLoans();
+                    await GetLoans();
                 }
                 catch (Exception ex)
                 {

@@ -28,7 +28,7 @@ namespace torriVan
             _ = GetUsers("GetAll", UserSearchText.Text);
         }
 
-        private void UsersListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private async void UsersListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (UsersListView.SelectedItem != null)
             {
@@ -38,7 +38,7 @@ namespace torriVan
                 {
                     string[] userparts = SelectedUser.Split(new char[] { '(' });
                     SelectedEmail = userparts[1].Replace(")", "").Trim();
-                    _ = GetLoans("GetAll", SelectedEmail);
+                    await GetLoans("GetAll", SelectedEmail);
                 }
                 catch (System.Exception ex)
                 {
@@ -47,14 +47,14 @@ namespace torriVan
             }
         }
 
-        private void LoansSearchButton_Click(object sender, RoutedEventArgs e)
+        private async void LoansSearchButton_Click(object sender, RoutedEventArgs e)
         {
             if (LoansSearchText.Text.Length > 0)
             {
                 try
                 {
                     SelectedEmail = "";
-                    _ = GetLoans("GetByCote", LoansSearchText.Text);
+                    await GetLoans("GetByCote", LoansSearchText.Text);
                 }
                 catch (System.Exception ex)
                 {
@@ -105,7 +105,7 @@ namespace torriVan
             }
         }
 
-        private void ListviewYear_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
+        private async void ListviewYear_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
         {
             ListView listview = sender as ListView;
             if (listview.SelectedItem != null)
@@ -113,7 +113,7 @@ namespace torriVan
                 string SelectedCote = listview.SelectedItem.ToString();
                 try
                 {
-                    _ = RemoveLoan(SelectedCote);
+                    await RemoveLoan(SelectedCote);
                 }
                 catch (System.Exception ex)
                 {
@@ -122,7 +122,7 @@ namespace torriVan
             }
         }
 
-        private void ListviewYear_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private async void ListviewYear_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             ListView listview = sender as ListView;
             if (listview.SelectedItem != null)
@@ -130,7 +130,7 @@ namespace torriVan
                 string SelectedCote = listview.SelectedItem.ToString();
                 try
                 {
-                    _ = GetUsers("GetByLoan", SelectedCote);
+                    await GetUsers("GetByLoan", SelectedCote);
                 }
                 catch (System.Exception ex)
                 {
@@ -159,7 +159,7 @@ namespace torriVan
                     string[] response = await client.DoOperationsAsync("Remove", "Loan", SelectedEmail + "$" + SelectedCote);
                     if (response[0] == "ok")
                     {
-                        _ = GetLoans("GetAll", SelectedEmail);
+                        await GetLoans("GetAll", SelectedEmail);
                     }
                     else
                     {

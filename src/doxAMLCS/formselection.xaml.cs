@@ -158,6 +158,7 @@ namespace torriVan
         {
             ServiceReference1.MailManagementClient client = new ServiceReference1.MailManagementClient();
             string docid = client.DoOperations("Get", "Newsletter", "#Last")[0];
+            client.Close();
             formNewsLetter FormNewsLetter = new formNewsLetter(docid);
             FormNewsLetter.Show();
         }
