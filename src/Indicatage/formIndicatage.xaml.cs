@@ -539,9 +539,9 @@ namespace torriVan
             DataTable newentry;
             if (bt.Tag.ToString().Length == 0)
             {
-                check.CommandText = "select indComplet from indic where indYear=" + DateTime.Now.Year.ToString() + " and indMonth=" + DateTime.Now.Month.ToString() + " and indDay=" + DateTime.Now.Day.ToString();
+                check.CommandText = "select isnull(max(indnumero),0)+1 as numero from indic where indYear=" + DateTime.Now.Year.ToString() + " and indMonth=" + DateTime.Now.Month.ToString() + " and indDay=" + DateTime.Now.Day.ToString();
                 DataTable dt = check.GetDataTable();
-                int indicNumero = dt.Rows.Count + 1;
+                int indicNumero = Convert.ToInt32(dt.Rows[0]["numero"]);
                 string number = indicNumero.ToString();
                 number = string.Join("", Enumerable.Repeat('0', 3 - number.Length)) + number;
                 string month = DateTime.Now.Month.ToString();
@@ -779,6 +779,7 @@ namespace torriVan
             fp.StartInfo.FileName = bt.Tag.ToString();
             fp.StartInfo.UseShellExecute = true;
             fp.Start();
+            fp.Dispose();
         }
 
         private void filePath_Click(object sender, RoutedEventArgs e)
@@ -788,6 +789,7 @@ namespace torriVan
             fp.StartInfo.FileName = bt.Tag.ToString();
             fp.StartInfo.UseShellExecute = true;
             fp.Start();
+            fp.Dispose();
         }
 
         private void getFile(DirectoryInfo dir, string fileName, List<string> filesFound, StringBuilder folderPath)
@@ -924,7 +926,10 @@ namespace torriVan
                 {
                     ComboBoxItem cbi = new ComboBoxItem();
                     cbi.Content = row["champ"].ToString();
-                    cbx.Items.Add(cbi);
+                    if (!cbx.Items.OfType<ComboBoxItem>().Any(item => item.Content.ToString() == row["champ"].ToString()))
+                    {
+                        cbx.Items.Add(cbi);
+                    }
                 }
             }
             else

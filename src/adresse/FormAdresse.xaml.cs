@@ -104,7 +104,7 @@ namespace torriVan
                 rownumber++;
             }
             personneAdresses.Children.Add(datagrid);
-            this.Height = personneAdresses.ActualHeight;
+            this.SizeToContent = SizeToContent.Height;
         }
     }
 }

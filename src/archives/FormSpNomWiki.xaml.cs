@@ -1,4 +1,5 @@
 using Iamlcs;
+using System;
 using System.ComponentModel;
 using System.Data;
 using System.Data.SqlClient;
@@ -51,7 +52,7 @@ namespace torriVan
 
         private void spNomListView_KeyDown(object sender, KeyEventArgs e)
         {
-            if (Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.U)
+            if (spNom != null && Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.U)
             {
                 LoadSpNomBtn.Focus();
                 SendToDb();
@@ -65,8 +66,15 @@ namespace torriVan
         private void SendToDb()
         {
             Mouse.OverrideCursor = Cursors.Wait;
-            sda.Update(spNom);
-            Mouse.OverrideCursor = Cursors.Arrow;
+            try
+            {
+                sda.Update(spNom);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Erreur d'enregistrement : " + ex.Message);
+            }
+            Mouse.OverrideCursor = null;
         }
     }
 }

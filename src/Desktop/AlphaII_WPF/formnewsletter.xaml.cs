@@ -26,6 +26,7 @@ using System.Xml.XPath;
 using System.Net.Sockets;
 using System.Net.Security;
 using System.Windows.Documents;
+using System.Globalization;
 
 namespace torriVan
 {
@@ -67,6 +68,7 @@ namespace torriVan
         {
 
             panel.Children.Clear();
+            searchBtn.Tag = null;
 
             SQL sqlAmDB = new SQL("AlphaII");
 
@@ -302,7 +304,7 @@ namespace torriVan
                     }
                     else
                     {
-                        valSb.Append(record[col.ColumnName].ToString());
+                        valSb.Append(record[col.ColumnName] == DBNull.Value ? "null" : Convert.ToString(record[col.ColumnName], CultureInfo.InvariantCulture));
                     }
                     if (record.Table.Columns.IndexOf(col) < record.Table.Columns.Count - 1)
                     {
@@ -528,6 +530,7 @@ namespace torriVan
             {
                 TextBoxTesting.IsEnabled = false;
                 stpnlfile.IsEnabled = true;
+                EachRecipient.Clear();
                 sendOK.Items.Clear();
                 sendErrors.Items.Clear();
                 sendDoubles.Items.Clear();
@@ -535,7 +538,6 @@ namespace torriVan
                 if (txtRecipients.Text.Length > 0)
                 {
                     Mouse.OverrideCursor = Cursors.Wait;
-                    EachRecipient.Clear();
 
                     sendOK.BeginInit();
                     sendErrors.BeginInit();
@@ -661,34 +663,40 @@ namespace torriVan
             string subject = "";
             string result = "";
             string plainText = "";
+            List<MailAddress> recipients = null;
+            Boolean testing = false;
             this.Dispatcher.Invoke(() =>
             {
                 from = TextBoxSender.Text;
                 url = webaddress.Text;
                 subject = mailsubject.Text;
+                recipients = new List<MailAddress>(EachRecipient);
+                testing = CheckBoxTesting.IsChecked == true;
             });
+            Sent.Clear();
             try
             {
 
                 HttpWebRequest requete = (HttpWebRequest)WebRequest.Create(url);
                 requete.Method = "GET";
 
-                HttpWebResponse reponse = (HttpWebResponse)requete.GetResponse();
-                StreamReader content = new StreamReader(reponse.GetResponseStream(), encoding);
+                using (HttpWebResponse reponse = (HttpWebResponse)requete.GetResponse())
+                {
+                    StreamReader content = new StreamReader(reponse.GetResponseStream(), encoding);
 
-                result = content.ReadToEnd();
-                plainText = ExtensionsMethods.GetPlainTextNewsletter(nwltrID);
-                reponse.Close();
+                    result = content.ReadToEnd();
+                    plainText = ExtensionsMethods.GetPlainTextNewsletter(nwltrID);
+                }
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
             }
 
-            if (result.Length > 0 && from.Length > 0 && subject.Length > 0 && EachRecipient.Count > 0)
+            if (result.Length > 0 && from.Length > 0 && subject.Length > 0 && recipients.Count > 0)
             {
                 AmlSmtpclient client = new AmlSmtpclient();
-                foreach (MailAddress recipient in EachRecipient)
+                foreach (MailAddress recipient in recipients)
                 {
                     try
                     {
@@ -707,12 +715,12 @@ namespace torriVan
                     }
                     this.Dispatcher.Invoke(() =>
                     {
-                        int id = EachRecipient.IndexOf(recipient) + 1;
+                        int id = recipients.IndexOf(recipient) + 1;
                         if (id == 1)
                         {
                             ProgressBarEnvoi.Visibility = System.Windows.Visibility.Visible;
-                            ProgressBarEnvoi.Maximum = EachRecipient.Count;
-                            totalLabel.Content = EachRecipient.Count.ToString();
+                            ProgressBarEnvoi.Maximum = recipients.Count;
+                            totalLabel.Content = recipients.Count.ToString();
                         }
                         ProgressBarEnvoi.Value = id;
                         sending.Text = id.ToString();
@@ -722,9 +730,9 @@ namespace torriVan
             String nwltrurl = ExtensionsMethods.GetWebServerName() + @"/newsletters/" + nwltrID + "/mail";
             this.Dispatcher.Invoke(() =>
             {
-                if (CheckBoxTesting.IsChecked == false)
+                if (!testing)
                 {
-                    if (url == nwltrurl)
+                    if (url == nwltrurl && Sent.Count > 0)
                     {
                         //Incrément du numero de la lettre et entree dans la table des envois
                         SQL sqlAmDB = new SQL("AlphaII");
