@@ -161,16 +161,17 @@ namespace Iamlcs
         private void WriteFolderName()
         {
             Excel.Application xlFile = new Excel.Application();
-            Excel._Workbook workbook = xlFile.Workbooks.Open(XlsxFile);
+            Excel._Workbook workbook = null;
             try
             {
+                workbook = xlFile.Workbooks.Open(XlsxFile);
                 Excel._Worksheet worksheet = workbook.Sheets[1];
                 worksheet.Cells[2, 2] = Title;
                 workbook.Save();
             }
             finally
             {
-                workbook.Close();
+                workbook?.Close();
                 xlFile.Quit();
             }
         }
@@ -190,9 +191,10 @@ namespace Iamlcs
         private static bool IsWorkbookComplete(string file)
         {
             Excel.Application xlFile = new Excel.Application();
-            Excel._Workbook workbook = xlFile.Workbooks.Open(file);
+            Excel._Workbook workbook = null;
             try
             {
+                workbook = xlFile.Workbooks.Open(file);
                 for (int sheetn = 1; sheetn <= workbook.Sheets.Count; sheetn++)
                 {
                     Excel._Worksheet worksheet = workbook.Sheets[sheetn];
@@ -209,7 +211,7 @@ namespace Iamlcs
             }
             finally
             {
-                workbook.Close();
+                workbook?.Close();
                 xlFile.Quit();
             }
         }

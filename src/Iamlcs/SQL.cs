@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
@@ -13,6 +14,8 @@ namespace Iamlcs
     public class SQL
     {
         public string CommandText = "";
+        /// <summary>Valeurs des paramètres (@nom) de CommandText pour GetDataTable.</summary>
+        public Dictionary<string, object> Parameters = new Dictionary<string, object>();
         public int RowsAffected;
         public SqlConnection Connection;
         private readonly bool showErrors;
@@ -30,6 +33,10 @@ namespace Iamlcs
             {
                 using (SqlDataAdapter adapter = new SqlDataAdapter(CommandText, Connection))
                 {
+                    foreach (KeyValuePair<string, object> parameter in Parameters)
+                    {
+                        adapter.SelectCommand.Parameters.AddWithValue(parameter.Key, parameter.Value);
+                    }
                     adapter.Fill(table);
                 }
             }
@@ -66,6 +73,7 @@ namespace Iamlcs
             }
             catch (Exception ex) when (showErrors)
             {
+                RowsAffected = 0;
                 ShowError(ex);
             }
             finally

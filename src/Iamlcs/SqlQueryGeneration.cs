@@ -101,24 +101,25 @@ namespace Iamlcs
         /// (SearchedZoneCrossID y désigne la fiche), éventuellement par une liste de référence (SearchedZoneCrossZone y pointe)
         /// et une sous-liste (&lt;référence&gt;ID&lt;sous-liste&gt;). Une table croisée sous une autre (CrossTableForSubsetTable)
         /// désigne par SearchedZoneCrossID la ligne de celle-ci, qui désigne la fiche par &lt;parent&gt;ID&lt;table centrale&gt;.
-        /// Nombres et dates se comparent par =, les textes par like (* et l'astérisque final : %).
+        /// Nombres et dates se comparent par =, les textes par like (* et l'astérisque final : %) ; avec un * (le texte libre
+        /// en met un en tête), nombres et dates aussi, par like, les dates lues en jj/mm/aaaa.
         /// </summary>
         private static string Condition(SearchCriterionAdvanced c, string centralTable, string text, bool endingGenericCharacter)
         {
             string column = c.SearchedZoneName + (string.IsNullOrEmpty(c.SearchedZoneName2) ? "" : " + ', ' + " + c.SearchedZoneName2);
             string value = (text ?? "").Replace("'", "''");
             string condition;
-            if (NumberTypes.Contains(c.SearchedZoneDbType))
+            if (NumberTypes.Contains(c.SearchedZoneDbType) && !value.Contains("*"))
             {
                 condition = column + " = '" + value + "'";
             }
-            else if (DateTypes.Contains(c.SearchedZoneDbType))
+            else if (DateTypes.Contains(c.SearchedZoneDbType) && !value.Contains("*"))
             {
                 condition = "cast(" + column + " as date) = convert(date, '" + value + "', 103)";
             }
             else
             {
-                condition = column + " like N'" + value.Replace("[", "[[]").Replace("*", "%") + (endingGenericCharacter ? "%" : "") + "'";
+                condition = (DateTypes.Contains(c.SearchedZoneDbType) ? "convert(nvarchar(10), " + column + ", 103)" : column) + " like N'" + value.Replace("[", "[[]").Replace("*", "%") + (endingGenericCharacter ? "%" : "") + "'";
             }
             if (!string.IsNullOrEmpty(c.SearchedZoneSubTable))
             {
@@ -166,7 +167,7 @@ and LEN(a.dbZoneIsSubZoneOfRefTable)>0
 left join dbTable as d on c.dbZoneIDdbTable=d.dbTableID
 LEFT join dbTable as e on b.dbTableIsSubTableOF=e.dbTableID
 where TABLE_NAME not like 'opc%' and "
-                + (zones == null ? "a.dbZoneHasWordsIndex>0 and a.dbZoneIsExcluded=0 and coalesce(d.dbTableDb, b.dbTableDb)=" + dbID
+                + (zones == null || zones.Count == 0 ? "a.dbZoneHasWordsIndex>0 and a.dbZoneIsExcluded=0 and coalesce(d.dbTableDb, b.dbTableDb)=" + dbID
                     : "(a.dbZoneID in (" + string.Join(",", zones.Keys) + ")" + (zones.ContainsValue(true) ? ""
                         : " or a.dbZoneHasWordsIndex>0 and a.dbZoneIsExcluded=0 and coalesce(d.dbTableDb, b.dbTableDb)=" + dbID) + ")");
             indexedZones = new List<SearchCriterionAdvanced>();

@@ -21,16 +21,17 @@ namespace Iamlcs
             SQL sql = new SQL("AlphaII");
             // Choix : l'horaire du jour ouvrable est l'horaire hebdomadaire (suGenHebdo, en heures) divisé par 5 ;
             // suQuo ne sert qu'à désigner le personnel qui pointe (formPointageAdmin).
-            sql.CommandText = "select suGenHebdo from suGen where suGenID=" + login;
+            sql.Parameters["@login"] = login;
+            sql.CommandText = "select suGenHebdo from suGen where suGenID=@login";
             DataTable employee = sql.GetDataTable();
             TimeSpan dailyContract = TimeSpan.Zero;
             if (employee.Rows.Count > 0 && employee.Rows[0]["suGenHebdo"] != DBNull.Value)
                 dailyContract = TimeSpan.FromMinutes(Math.Round(Convert.ToDouble(employee.Rows[0]["suGenHebdo"]) * 60 / 5));
 
-            sql.CommandText = "select horMonth,horDay,horTime1,horTime2,horTime3,horTime4 from horAir where horIDsuGen=" + login + " and horYear=" + year;
+            sql.CommandText = "select horMonth,horDay,horTime1,horTime2,horTime3,horTime4 from horAir where horIDsuGen=@login and horYear=" + year;
             DataTable clics = sql.GetDataTable();
             sql.CommandText = "select conGesType,conGesYearD,conGesMonthD,conGesDayD,conGesYearF,conGesMonthF,conGesDayF,conGesDuree,conGesComm,cgsTypTexte,cgsTypImage "
-                + "from conGes inner join cgsTyp on conGesType=cgsTypID where conGesIDsuGen=" + login + " and conGesYearD<=" + year + " and conGesYearF>=" + year;
+                + "from conGes inner join cgsTyp on conGesType=cgsTypID where conGesIDsuGen=@login and conGesYearD<=" + year + " and conGesYearF>=" + year;
             DataTable absences = sql.GetDataTable();
             // Les fermetures prennent le texte et le logo du type 3 (Fermeture)
             sql.CommandText = "select cgsOffMonth,cgsOffDay,cgsTypTexte,cgsTypImage from cgsOff left join cgsTyp on cgsTypID=3 where cgsOffYear=" + year;

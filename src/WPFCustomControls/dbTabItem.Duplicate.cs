@@ -34,9 +34,11 @@ namespace WPFCustomControls
             SQL sql = new SQL("AlphaII", false);
             sql.CommandText = "select dbTableName from dbTable where dbTableDb=" + DbID + " and dbTableFinalField=1";
             string centralTable = sql.GetDataTable().Rows[0]["dbTableName"].ToString();
-            sql.CommandText = "select riMaxID" + centralTable + "+1 as newid from riMax";
+            // Lu et augmenté en une instruction : deux duplications simultanées n'ont pas le même id.
+            sql.CommandText = "update riMax set riMaxID" + centralTable + "=riMaxID" + centralTable + "+1 output inserted.riMaxID" + centralTable + " as newid";
             string newid = sql.GetDataTable().Rows[0]["newid"].ToString();
-            sql.CommandText = "update riMax set riMaxID" + centralTable + "=" + newid;
+            // Pour le journal de synchronisation ; ici riMax y est déjà (ou au-delà) et ne recule pas.
+            sql.CommandText = "update riMax set riMaxID" + centralTable + "=" + newid + " where riMaxID" + centralTable + "<" + newid;
             sql.DoDIU((Window.GetWindow(this) as torriVan.formEncodage2).SyncActivated, Login.ToString());
             executeDuplicate(newid, null, "");
         }

@@ -79,7 +79,8 @@ namespace WPFCustomControls
             while (!string.IsNullOrEmpty(id) && id != "0" && !ids.Contains(id))
             {
                 ids.Insert(0, id);
-                sql.CommandText = "select sdDptIDIsadgParent from sdDpt where sdDptID=" + id;
+                sql.Parameters["@id"] = id;
+                sql.CommandText = "select sdDptIDIsadgParent from sdDpt where sdDptID=@id";
                 DataTable parent = sql.GetDataTable();
                 id = parent.Rows.Count > 0 ? parent.Rows[0]["sdDptIDIsadgParent"].ToString() : null;
             }

@@ -1379,9 +1379,11 @@ and a.dbZoneID=" + currentSearchCriterion.SearchedZoneID;
             else
             {
                 SQL sql = new SQL("AlphaII", false);
-                sql.CommandText = "select riMaxID" + centraltable + "+1 as newid from riMax";
+                // Lu et augmenté en une instruction : deux nouvelles fiches simultanées n'ont pas le même id.
+                sql.CommandText = "update riMax set riMaxID" + centraltable + "=riMaxID" + centraltable + "+1 output inserted.riMaxID" + centraltable + " as newid";
                 string newid = sql.GetDataTable().Rows[0]["newid"].ToString();
-                sql.CommandText = "update riMax set riMaxID" + centraltable + "=" + newid;
+                // Pour le journal de synchronisation ; ici riMax y est déjà (ou au-delà) et ne recule pas.
+                sql.CommandText = "update riMax set riMaxID" + centraltable + "=" + newid + " where riMaxID" + centraltable + "<" + newid;
                 sql.DoDIU(SyncActivated, Application.Current.Properties["login"].ToString());
 
                 dbTabItem NewTab = AddTab(dbTabItemType.Fiche, previewUrl, newid, null, null, true);

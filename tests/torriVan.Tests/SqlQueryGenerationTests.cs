@@ -55,6 +55,21 @@ namespace torriVan.Tests
             Assert.Equal(new[] { "sdDpt", "xdRsp", "spNom", "xdRsp", "spNom" }, conditions.Tables);
         }
 
+        [Fact]
+        public void Plain_text_in_a_number_or_date_zone_is_sought_by_like()
+        {
+            Criterion number = Titre();
+            number.SearchedZoneName = "sdDptIDpdSpr";
+            number.SearchedZoneDbType = "int";
+            Criterion date = Titre();
+            date.SearchedZoneName = "sdDptDtCreation";
+            date.SearchedZoneDbType = "datetime";
+            string statement = SqlQueryGeneration.GetSearchStatement("sdDpt", "sdDptCote", "sdDptTitre", "2026",
+                new List<Criterion>(), new List<Criterion> { number, date }, null, null, null);
+            Assert.Equal(new[] { "%2026%", "%2026%" }, Parse(statement).Likes);
+            Assert.Contains("where (sdDptIDpdSpr like N'%2026%' or convert(nvarchar(10), sdDptDtCreation, 103) like N'%2026%')", statement);
+        }
+
         [Theory]
         [InlineData(true, "cha%t%", "Dupont%")]
         [InlineData(false, "cha%t", "Dupont")]
