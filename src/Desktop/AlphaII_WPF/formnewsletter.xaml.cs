@@ -439,9 +439,11 @@ namespace torriVan
         {
             ((TabItem)tabcontrolnews.Items[0]).IsSelected = true;
             SQL sqlAmDB = new SQL("AlphaII");
-            sqlAmDB.CommandText = "select riMaxIDacTus+1 as newid from riMax";
+            // Lu et augmenté en une instruction : deux nouvelles actus simultanées n'ont pas le même id.
+            sqlAmDB.CommandText = "update riMax set riMaxIDacTus=riMaxIDacTus+1 output inserted.riMaxIDacTus as newid";
             String actID = sqlAmDB.GetDataTable().Rows[0]["newid"].ToString();
-            sqlAmDB.CommandText = "update riMax set riMaxIDacTus=" + actID;
+            // Pour le journal de synchronisation ; ici riMax y est déjà (ou au-delà) et ne recule pas.
+            sqlAmDB.CommandText = "update riMax set riMaxIDacTus=" + actID + " where riMaxIDacTus<" + actID;
             sqlAmDB.DoDIU(SyncActivated, Application.Current.Properties["login"].ToString());
             sqlAmDB.CommandText = "insert into actus(acTusID,acTusAnnee,acTusMois,acTusJour,acTusIDacTca,ActusIDnwLtrSent,ActusIDnwLtrToSend) values(" + actID + "," + DateTime.Now.Year.ToString() + "," + DateTime.Now.Month.ToString() + "," + DateTime.Now.Day.ToString() + ",0,0," + nwltrID + ")";
             sqlAmDB.DoDIU(SyncActivated, Application.Current.Properties["login"].ToString());
