@@ -1,6 +1,6 @@
 // Stand-in for Microsoft Excel: Excel (and its COM server behind Microsoft.Office.Interop.Excel) cannot be
 // had here, so these managed classes implement the interop interfaces that formIsadg and IsadgElement use
-// (src/Service_References/ServiceReference1/Excel.cs) and do the work on the .xlsx file through ClosedXML.
+// (src/Microsoft.Office.Interop.Excel/Excel.cs) and do the work on the .xlsx file through ClosedXML.
 // Only what the callers call: open, sheets, cells' Value and Font.Bold, assignment to a cell, save, close, quit.
 using System.Collections;
 using System.Collections.Generic;
