@@ -61,7 +61,7 @@ namespace Iamlcs
                     all = Join(all, group.PrecedingOperator, groupCondition);
                 }
                 conditions.Add(all);
-                // « Avec numérisation » : la fiche a au moins une ligne de numérisation (table xdNum, db/pending-search.sql).
+                // « Avec numérisation » : la fiche a au moins une ligne de numérisation (table xdNum).
                 if (criteriaGroups[0].WithNum)
                 {
                     conditions.Add(id + " in (select xdNumID" + centralTable + " from xdNum)");
