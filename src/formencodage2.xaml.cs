@@ -384,7 +384,7 @@ namespace torriVan
 
         private List<string> GetSelectedIDs()
         {
-            List<string> condition = new List<string>();
+            List<string> ids = new List<string>();
 
             if (TabForDbls != null && GlobalTC.Items.Contains(TabForDbls) && TabForDbls.IsSelected == true)
             {
@@ -392,11 +392,11 @@ namespace torriVan
                 DataTable table = dv.ToTable();
                 if (table.Rows.Count > 1)
                 {
-                    condition.AddRange(table.AsEnumerable().Select(row => row["id"].ToString()));
+                    ids.AddRange(table.AsEnumerable().Select(row => row["id"].ToString()));
                 }
             }
 
-            return condition;
+            return ids;
         }
 
         private void dblRegroupRadio_Click(object sender, RoutedEventArgs e)
@@ -435,7 +435,7 @@ namespace torriVan
             if (IsApproved == false)
             {
                 confirmed = "-1";
-                keepgoing = (MessageBox.Show("Voulez-vous vraiment rejeter ce groupe ?", "torriVan", MessageBoxButton.YesNo) == MessageBoxResult.Yes) ? true : false;
+                keepgoing = MessageBox.Show("Voulez-vous vraiment rejeter ce groupe ?", "torriVan", MessageBoxButton.YesNo) == MessageBoxResult.Yes;
             }
 
             if (keepgoing)
@@ -632,8 +632,8 @@ namespace torriVan
         {
             if (e.Key == Key.F4)
             {
-                ComboBox zs = sender as ComboBox;
-                zs.IsDropDownOpen = true;
+                ComboBox TextCb = sender as ComboBox;
+                TextCb.IsDropDownOpen = true;
             }
         }
 
@@ -807,8 +807,8 @@ namespace torriVan
                 bool addnewcriterion = true;
                 try
                 {
-                    ComboBox TextCb = criterionGrid.Children.Cast<UIElement>()
-                        .First(c => Grid.GetRow(c) == row && Grid.GetColumn(c) == col + 1) as ComboBox;
+                    criterionGrid.Children.Cast<UIElement>()
+                        .First(c => Grid.GetRow(c) == row && Grid.GetColumn(c) == col + 1);
                     addnewcriterion = false;
                 }
                 catch
@@ -857,13 +857,12 @@ namespace torriVan
         private void doSearch(bool IsFilterOnExistingResults = false)
         {
             Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
-            dbTabItem RequeteTab = null;
             if (GlobalTC.SelectedItem == null || ((dbTabItem)GlobalTC.SelectedItem).Type == dbTabItemType.Fiche || ((dbTabItem)GlobalTC.SelectedItem).fileSource != null)
             {
                 AddTab(dbTabItemType.Requete, previewUrl);
             }
 
-            RequeteTab = GlobalTC.SelectedItem as dbTabItem;
+            dbTabItem RequeteTab = GlobalTC.SelectedItem as dbTabItem;
 
             string queryfilter = null;
             if (IsFilterOnExistingResults)
@@ -884,24 +883,24 @@ namespace torriVan
 
             if (ribTBUniqueSearch.IsFocused || ribCbPlainText.IsFocused || ribCb2PlainText.IsFocused)
             {
-                Dictionary<int, bool> SearchedDcGroups = new Dictionary<int, bool>();
+                Dictionary<int, bool> SearchedZones = new Dictionary<int, bool>();
                 if (ribCbPlainText.Items.OfType<RibbonMenuItem>().Where(mi => mi.Tag != null).Count() != ribCbPlainText.Items.OfType<RibbonMenuItem>().Where(mi => mi.Tag != null && mi.IsChecked).Count())
                 {
-                    SearchedDcGroups = ribCbPlainText.Items.OfType<RibbonMenuItem>().Where(mi => mi.Tag != null && mi.IsChecked)
+                    SearchedZones = ribCbPlainText.Items.OfType<RibbonMenuItem>().Where(mi => mi.Tag != null && mi.IsChecked)
                         .ToDictionary(mi => Convert.ToInt32(mi.Tag), mi => true);
                 }
                 if (ribCb2PlainText.Items.OfType<RibbonMenuItem>().Where(mi => mi.Tag != null && mi.IsChecked).Count() > 0)
                 {
                     foreach (RibbonMenuItem item in ribCb2PlainText.Items.OfType<RibbonMenuItem>().Where(mi => mi.Tag != null && mi.IsChecked))
                     {
-                        SearchedDcGroups.Add(Convert.ToInt32(item.Tag), false);
+                        SearchedZones.Add(Convert.ToInt32(item.Tag), false);
                     }
                 }
-                if (SearchedDcGroups.Count == 0)
+                if (SearchedZones.Count == 0)
                 {
-                    SearchedDcGroups = null;
+                    SearchedZones = null;
                 }
-                RequeteTab.executeSearch(ribTBUniqueSearch.Text, SearchedDcGroups, null, null, queryfilter);
+                RequeteTab.executeSearch(ribTBUniqueSearch.Text, SearchedZones, null, null, queryfilter);
             }
             else
             {
@@ -914,20 +913,20 @@ namespace torriVan
                 lstAsGrids.Add(ASpopupGrd);
                 foreach (Grid asgrid in lstAsGrids)
                 {
-                    foreach (ComboBox zsel in asgrid.Children.OfType<ComboBox>())
+                    foreach (ComboBox TextCb in asgrid.Children.OfType<ComboBox>())
                     {
-                        if (zsel.Tag != null && zsel.Tag.ToString() == "Text" && zsel.Text.Length > 0)
+                        if (TextCb.Tag != null && TextCb.Tag.ToString() == "Text" && TextCb.Text.Length > 0)
                         {
-                            int row = Grid.GetRow(zsel);
+                            int row = Grid.GetRow(TextCb);
                             int rowForCriteriaGroup = row;
                             if (asgrid == ASpopupGrd)
                             {
                                 rowForCriteriaGroup = rowForCriteriaGroup + 3;
                             }
-                            int column = Grid.GetColumn(zsel);
-                            ComboBox operatorcb = asgrid.Children.Cast<UIElement>()
+                            int column = Grid.GetColumn(TextCb);
+                            ComboBox zs = asgrid.Children.Cast<UIElement>()
                                 .First(c => Grid.GetRow(c) == row && Grid.GetColumn(c) == column - 1) as ComboBox;
-                            if (operatorcb.SelectedValue != null)
+                            if (zs.SelectedValue != null)
                             {
                                 SearchCriterionAdvancedGroup currentGroup = new SearchCriterionAdvancedGroup();
                                 currentGroup.WithNum = chkbAvNum.IsChecked.Value;
@@ -941,14 +940,14 @@ namespace torriVan
                                 if (SearchedCriteriaGroups.Find(grp => grp.Row == rowForCriteriaGroup) == null)
                                 {
                                     currentGroup.Row = rowForCriteriaGroup;
-                                    string swo = "";
+                                    string precedingOperator = "";
                                     if (row > 0 || asgrid == ASpopupGrd)
                                     {
-                                        ComboBox comboBoxStorringOperator = asgrid.Children.Cast<UIElement>()
+                                        ComboBox precedingoperatorCb = asgrid.Children.Cast<UIElement>()
                                             .First(c => Grid.GetRow(c) == row && Grid.GetColumn(c) == 0) as ComboBox;
-                                        swo = comboBoxStorringOperator.SelectedValue.ToString();
+                                        precedingOperator = precedingoperatorCb.SelectedValue.ToString();
                                     }
-                                    currentGroup.PrecedingOperator = swo;
+                                    currentGroup.PrecedingOperator = precedingOperator;
                                     SearchedCriteriaGroups.Add(currentGroup);
                                 }
                                 else
@@ -958,7 +957,7 @@ namespace torriVan
 
                                 SearchCriterionAdvanced currentSearchCriterion = new SearchCriterionAdvanced();
 
-                                currentSearchCriterion.SearchedZoneID = operatorcb.SelectedValue.ToString();
+                                currentSearchCriterion.SearchedZoneID = zs.SelectedValue.ToString();
 
                                 #region get criterion name and table - retrieved from criterion selector
 
@@ -1012,30 +1011,30 @@ and a.dbZoneID=" + currentSearchCriterion.SearchedZoneID;
                                 #endregion
 
                                 #region search criterion of selected criterion
-                                if (zsel.SelectedValue != null)
+                                if (TextCb.SelectedValue != null)
                                 {
                                     if (dr["dbZoneIsCheckBox"].ToString() == "1")
                                     {
-                                        currentSearchCriterion.SearchedText = ((ComboBoxItem)zsel.SelectedItem).Tag.ToString();
+                                        currentSearchCriterion.SearchedText = ((ComboBoxItem)TextCb.SelectedItem).Tag.ToString();
                                     }
                                     else
                                     {
-                                        currentSearchCriterion.SearchedText = zsel.SelectedValue.ToString();
+                                        currentSearchCriterion.SearchedText = TextCb.SelectedValue.ToString();
                                     }
                                 }
                                 else
                                 {
-                                    currentSearchCriterion.SearchedText = zsel.Text;
+                                    currentSearchCriterion.SearchedText = TextCb.Text;
                                 }
                                 currentSearchCriterion.EndingGenericCharacter = tb.IsChecked.Value;
 
                                 currentSearchCriterion.PrecedingOperator = "";
                                 if (column > 2)
                                 {
-                                    ComboBox comboBoxStorringOperator = asgrid.Children.Cast<UIElement>()
+                                    ComboBox precedingoperatorCb = asgrid.Children.Cast<UIElement>()
                                         .First(c => Grid.GetRow(c) == row && Grid.GetColumn(c) == column - 2) as ComboBox;
 
-                                    currentSearchCriterion.PrecedingOperator = comboBoxStorringOperator.SelectedValue.ToString();
+                                    currentSearchCriterion.PrecedingOperator = precedingoperatorCb.SelectedValue.ToString();
                                 }
                                 #endregion
                                 currentGroup.Add(currentSearchCriterion);
@@ -1317,9 +1316,9 @@ and a.dbZoneID=" + currentSearchCriterion.SearchedZoneID;
                 }
                 if (activeTI != null && activeTI.Type == dbTabItemType.Fiche && bindingListView is System.Windows.Controls.ListView)
                 {
-                    System.Windows.Controls.ListView scbr = bindingListView as System.Windows.Controls.ListView;
-                    dbDockPanelWithListView panel = scbr.Parent as dbDockPanelWithListView;
-                    if (scbr.SelectedItem != null)
+                    System.Windows.Controls.ListView listView = bindingListView as System.Windows.Controls.ListView;
+                    dbDockPanelWithListView panel = listView.Parent as dbDockPanelWithListView;
+                    if (listView.SelectedItem != null)
                     {
                         if (direction == 0)
                         {
@@ -1387,7 +1386,7 @@ and a.dbZoneID=" + currentSearchCriterion.SearchedZoneID;
                 sql.CommandText = "update riMax set riMaxID" + centraltable + "=" + newid + " where riMaxID" + centraltable + "<" + newid;
                 sql.DoDIU(SyncActivated, Application.Current.Properties["login"].ToString());
 
-                dbTabItem NewTab = AddTab(dbTabItemType.Fiche, previewUrl, newid, null, null, true);
+                AddTab(dbTabItemType.Fiche, previewUrl, newid, null, null, true);
             }
         }
 
@@ -1623,7 +1622,7 @@ and a.dbZoneID=" + currentSearchCriterion.SearchedZoneID;
             }
         }
 
-        private void NewtFicheCommand(object sender, ExecutedRoutedEventArgs e)
+        private void NextFicheCommand(object sender, ExecutedRoutedEventArgs e)
         {
             MovingToPosition(1);
         }
@@ -1655,13 +1654,12 @@ and a.dbZoneID=" + currentSearchCriterion.SearchedZoneID;
                         string cotes = table.Rows[0]["crGrpIDstGen"].ToString();
                         ApproveCRGrp.Tag = cotes;
                         Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
-                        dbTabItem RequeteTab = null;
                         if (GlobalTC.SelectedItem == null || ((dbTabItem)GlobalTC.SelectedItem).Type == dbTabItemType.Fiche || ((dbTabItem)GlobalTC.SelectedItem).fileSource != null)
                         {
                             AddTab(dbTabItemType.Requete, previewUrl);
                         }
 
-                        RequeteTab = GlobalTC.SelectedItem as dbTabItem;
+                        dbTabItem RequeteTab = GlobalTC.SelectedItem as dbTabItem;
 
                         RequeteTab.executeSearch(null, null, null, "select stGenID from stGen where stGenID in (" + cotes + ")", null);
                         Mouse.OverrideCursor = null;
