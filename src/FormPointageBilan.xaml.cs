@@ -14,7 +14,7 @@ using Iamlcs;
 namespace torriVan
 {
     /// <summary>
-    /// Logique d'interaction pour FormLayout.xaml
+    /// Logique d'interaction pour FormPointageBilan.xaml
     /// </summary>
    
     public partial class formPointageBilan : Window
@@ -59,35 +59,35 @@ namespace torriVan
 
             int year = monthReport.Year;
 
-            LinearGradientBrush orangeBrush = new LinearGradientBrush();
-            GradientStop orangeGradientStop = new GradientStop();
-            orangeGradientStop.Offset = 0.0;
-            orangeGradientStop.Color = Colors.Red;
-            orangeBrush.GradientStops.Add(orangeGradientStop);
-            GradientStop orangeGradientStopMiddle = new GradientStop();
-            orangeGradientStopMiddle.Offset = 0.5;
-            orangeGradientStopMiddle.Color = Colors.Indigo;
-            orangeBrush.GradientStops.Add(orangeGradientStopMiddle);
-            GradientStop orangeGradientStop2 = new GradientStop();
-            orangeGradientStop2.Offset = 1.0;
-            orangeGradientStop2.Color = Colors.Violet;
-            orangeBrush.GradientStops.Add(orangeGradientStop2);
-            orangeBrush.Opacity = 0.5;
+            LinearGradientBrush redBrush = new LinearGradientBrush();
+            GradientStop redGradientStop = new GradientStop();
+            redGradientStop.Offset = 0.0;
+            redGradientStop.Color = Colors.Red;
+            redBrush.GradientStops.Add(redGradientStop);
+            GradientStop redGradientStopMiddle = new GradientStop();
+            redGradientStopMiddle.Offset = 0.5;
+            redGradientStopMiddle.Color = Colors.Indigo;
+            redBrush.GradientStops.Add(redGradientStopMiddle);
+            GradientStop redGradientStop2 = new GradientStop();
+            redGradientStop2.Offset = 1.0;
+            redGradientStop2.Color = Colors.Violet;
+            redBrush.GradientStops.Add(redGradientStop2);
+            redBrush.Opacity = 0.5;
 
-            LinearGradientBrush blueBrush = new LinearGradientBrush();
-            GradientStop blueGradientStop = new GradientStop();
-            blueGradientStop.Offset = 0.0;
-            blueGradientStop.Color = Colors.Green;
-            blueBrush.GradientStops.Add(blueGradientStop);
-            GradientStop blueGradientStop2Middle = new GradientStop();
-            blueGradientStop2Middle.Offset = 0.5;
-            blueGradientStop2Middle.Color = Colors.LawnGreen;
-            blueBrush.GradientStops.Add(blueGradientStop2Middle);
-            GradientStop blueGradientStop2 = new GradientStop();
-            blueGradientStop2.Offset = 1.0;
-            blueGradientStop2.Color = Colors.GreenYellow;
-            blueBrush.GradientStops.Add(blueGradientStop2);
-            blueBrush.Opacity = 0.5;
+            LinearGradientBrush greenBrush = new LinearGradientBrush();
+            GradientStop greenGradientStop = new GradientStop();
+            greenGradientStop.Offset = 0.0;
+            greenGradientStop.Color = Colors.Green;
+            greenBrush.GradientStops.Add(greenGradientStop);
+            GradientStop greenGradientStopMiddle = new GradientStop();
+            greenGradientStopMiddle.Offset = 0.5;
+            greenGradientStopMiddle.Color = Colors.LawnGreen;
+            greenBrush.GradientStops.Add(greenGradientStopMiddle);
+            GradientStop greenGradientStop2 = new GradientStop();
+            greenGradientStop2.Offset = 1.0;
+            greenGradientStop2.Color = Colors.GreenYellow;
+            greenBrush.GradientStops.Add(greenGradientStop2);
+            greenBrush.Opacity = 0.5;
 
             this.monthWrapPanel.Children.Clear();
 
@@ -188,8 +188,8 @@ namespace torriVan
                         legendaryCumulativeTime.Content = "-";
                         if (!day.IsToday)
                         {
-                            grid.Background = orangeBrush;
-                            dock.Background = orangeBrush;
+                            grid.Background = redBrush;
+                            dock.Background = redBrush;
                         }
                         timeDifference = day.TimeDifference.Negate();
                     }
@@ -201,8 +201,8 @@ namespace torriVan
                         }
                         if (!day.IsToday) 
                         {
-                            grid.Background = blueBrush;
-                            dock.Background = blueBrush;
+                            grid.Background = greenBrush;
+                            dock.Background = greenBrush;
                         }
                         timeDifference = day.TimeDifference;
                     }
@@ -227,9 +227,9 @@ namespace torriVan
 
                     if (day.IsValid && day.WorkingTime.CompareTo(TimeSpan.Zero) > 0)
                     {
-                        ImageBrush macBrush = new ImageBrush();
-                        macBrush.ImageSource = (ImageSource)Application.Current.Resources["pause"];
-                        breakTime.Background = macBrush;
+                        ImageBrush pauseBrush = new ImageBrush();
+                        pauseBrush.ImageSource = (ImageSource)Application.Current.Resources["pause"];
+                        breakTime.Background = pauseBrush;
                         breakTime.Background.Opacity = 0.2;
                         if (day.BreakTime.Hours > 0)
                         {
@@ -328,14 +328,14 @@ namespace torriVan
                  dayInfo.Margin = new Thickness(2);
                  dayInfo.FontSize = 10;
                  dayInfo.TextWrapping = TextWrapping.Wrap;
-                 dayInfo.Text = day.shortmessage.ToString();
+                 dayInfo.Text = day.shortmessage;
                  dayInfo.HorizontalAlignment = HorizontalAlignment.Left;
                  Grid.SetRow(dayInfo, 1);
                  Grid.SetColumnSpan(dayInfo, 2);
                  gridButton.Children.Add(dayInfo);
 
                  dayButton.Content = gridButton;
-                 dayButton.Tag = day.message.ToString();
+                 dayButton.Tag = day.message;
                  dayButton.Background = Brushes.Transparent;
                 dayButton.Click += new RoutedEventHandler(buttonDay_Click);
                 dock.Children.Add(dayButton);
