@@ -69,48 +69,48 @@ namespace torriVan
             if (Application.Current.Properties["direction"].ToString() == "0")
             {
                 var sb = new StringBuilder("Situation horaire de la journée pour " + Application.Current.Properties["nom"].ToString() + " :\n");
-                var sb2 = new StringBuilder("");
+                var commands = new StringBuilder("");
                 string time = "";
-                DateTime dt = DateTime.Now;
+                DateTime now = DateTime.Now;
                 SQL sql = new SQL("AlphaII", false);
                 sql.CommandText = "select * from horAir where horIDsuGen=" + Application.Current.Properties["login"].ToString() + " and horYear=" + System.DateTime.Now.Year.ToString() + " and horMonth=" + System.DateTime.Now.Month.ToString() + " and horDay=" + System.DateTime.Now.Day.ToString() + "";
-                DataTable dt1 = sql.GetDataTable();
-                if (dt1.Rows.Count == 0)
+                DataTable clics = sql.GetDataTable();
+                if (clics.Rows.Count == 0)
                 {
-                    time = dt.AddMinutes(0).ToLongTimeString();
+                    time = now.ToLongTimeString();
                     sb.Append("Arrivée : " + time);
-                    sb2.Append("insert into horAir(horIDsuGen,horYear,horMonth,horDay,horWeek,horTime1) values(" + Application.Current.Properties["login"].ToString() + "," + System.DateTime.Now.Year.ToString() + "," + System.DateTime.Now.Month.ToString() + "," + System.DateTime.Now.Day.ToString() + "," + CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(System.DateTime.Now, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Sunday) + ",'" + time + "')");
+                    commands.Append("insert into horAir(horIDsuGen,horYear,horMonth,horDay,horWeek,horTime1) values(" + Application.Current.Properties["login"].ToString() + "," + System.DateTime.Now.Year.ToString() + "," + System.DateTime.Now.Month.ToString() + "," + System.DateTime.Now.Day.ToString() + "," + CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(System.DateTime.Now, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Sunday) + ",'" + time + "')");
                 }
                 else
                 {
-                    if (dt1.Rows[0]["horTime2"].ToString().Length == 0)
+                    if (clics.Rows[0]["horTime2"].ToString().Length == 0)
                     {
-                        time = dt.ToLongTimeString();
-                        if (dt1.Rows[0]["horTime4"].ToString().Length == 0)
+                        time = now.ToLongTimeString();
+                        if (clics.Rows[0]["horTime4"].ToString().Length == 0)
                         {
-                            sb.Append("Arrivée : " + dt1.Rows[0]["horTime1"].ToString() + "\nDépart (pause) : " + time);
-                            sb2.Append("update horAir set horTime4='" + time + "' where horIDsuGen=" + Application.Current.Properties["login"].ToString() + " and horYear=" + System.DateTime.Now.Year.ToString() + " and horMonth=" + System.DateTime.Now.Month.ToString() + " and horDay=" + System.DateTime.Now.Day.ToString() + "");
+                            sb.Append("Arrivée : " + clics.Rows[0]["horTime1"].ToString() + "\nDépart (pause) : " + time);
+                            commands.Append("update horAir set horTime4='" + time + "' where horIDsuGen=" + Application.Current.Properties["login"].ToString() + " and horYear=" + System.DateTime.Now.Year.ToString() + " and horMonth=" + System.DateTime.Now.Month.ToString() + " and horDay=" + System.DateTime.Now.Day.ToString() + "");
                         }
                         else
                         {
-                            sb.Append("Arrivée : " + dt1.Rows[0]["horTime1"].ToString() + "\nDépart pause : " + dt1.Rows[0]["horTime4"].ToString() + "\nRetour pause : " + time);
-                            sb2.Append("update horAir set horTime2=horTime4 where horIDsuGen=" + Application.Current.Properties["login"].ToString() + " and horYear=" + System.DateTime.Now.Year.ToString() + " and horMonth=" + System.DateTime.Now.Month.ToString() + " and horDay=" + System.DateTime.Now.Day.ToString() + ";");
-                            sb2.Append("update horAir set horTime4=null where horIDsuGen=" + Application.Current.Properties["login"].ToString() + " and horYear=" + System.DateTime.Now.Year.ToString() + " and horMonth=" + System.DateTime.Now.Month.ToString() + " and horDay=" + System.DateTime.Now.Day.ToString() + ";");
-                            sb2.Append("update horAir set horTime3='" + time + "' where horIDsuGen=" + Application.Current.Properties["login"].ToString() + " and horYear=" + System.DateTime.Now.Year.ToString() + " and horMonth=" + System.DateTime.Now.Month.ToString() + " and horDay=" + System.DateTime.Now.Day.ToString() + ";");
+                            sb.Append("Arrivée : " + clics.Rows[0]["horTime1"].ToString() + "\nDépart pause : " + clics.Rows[0]["horTime4"].ToString() + "\nRetour pause : " + time);
+                            commands.Append("update horAir set horTime2=horTime4 where horIDsuGen=" + Application.Current.Properties["login"].ToString() + " and horYear=" + System.DateTime.Now.Year.ToString() + " and horMonth=" + System.DateTime.Now.Month.ToString() + " and horDay=" + System.DateTime.Now.Day.ToString() + ";");
+                            commands.Append("update horAir set horTime4=null where horIDsuGen=" + Application.Current.Properties["login"].ToString() + " and horYear=" + System.DateTime.Now.Year.ToString() + " and horMonth=" + System.DateTime.Now.Month.ToString() + " and horDay=" + System.DateTime.Now.Day.ToString() + ";");
+                            commands.Append("update horAir set horTime3='" + time + "' where horIDsuGen=" + Application.Current.Properties["login"].ToString() + " and horYear=" + System.DateTime.Now.Year.ToString() + " and horMonth=" + System.DateTime.Now.Month.ToString() + " and horDay=" + System.DateTime.Now.Day.ToString() + ";");
                         }
                     }
-                    if (dt1.Rows[0]["horTime3"].ToString().Length > 0)
+                    if (clics.Rows[0]["horTime3"].ToString().Length > 0)
                     {
-                        time = dt.AddMinutes(0).ToLongTimeString();
-                        sb.Append("Arrivée : " + dt1.Rows[0]["horTime1"].ToString() + "\nDépart pause : " + dt1.Rows[0]["horTime2"].ToString() + "\nRetour pause : " + dt1.Rows[0]["horTime3"].ToString() + "\nDépart : " + time);
-                        sb2.Append("update horAir set horTime4='" + time + "' where horIDsuGen=" + Application.Current.Properties["login"].ToString() + " and horYear=" + System.DateTime.Now.Year.ToString() + " and horMonth=" + System.DateTime.Now.Month.ToString() + " and horDay=" + System.DateTime.Now.Day.ToString() + ";");
+                        time = now.ToLongTimeString();
+                        sb.Append("Arrivée : " + clics.Rows[0]["horTime1"].ToString() + "\nDépart pause : " + clics.Rows[0]["horTime2"].ToString() + "\nRetour pause : " + clics.Rows[0]["horTime3"].ToString() + "\nDépart : " + time);
+                        commands.Append("update horAir set horTime4='" + time + "' where horIDsuGen=" + Application.Current.Properties["login"].ToString() + " and horYear=" + System.DateTime.Now.Year.ToString() + " and horMonth=" + System.DateTime.Now.Month.ToString() + " and horDay=" + System.DateTime.Now.Day.ToString() + ";");
                     }
                 }
                 sb.Append("\nCliquez sur 'OK' pour confirmer.");
                 MessageBoxResult result = MessageBox.Show(sb.ToString(), "dox@ML", MessageBoxButton.OKCancel);
                 if (result == MessageBoxResult.OK)
                 {
-                    sql.CommandText = sb2.ToString();
+                    sql.CommandText = commands.ToString();
                     sql.DoDIU(false, Application.Current.Properties["login"].ToString());
                 }
             }
@@ -128,8 +128,8 @@ namespace torriVan
             {
                 SQL sql = new SQL("AlphaII", false);
                 sql.CommandText = "select * from horAir where horIDsuGen=" + Application.Current.Properties["login"].ToString() + " and horYear=" + System.DateTime.Now.Year.ToString() + " and horMonth=" + System.DateTime.Now.Month.ToString() + " and horDay=" + System.DateTime.Now.Day.ToString() + "";
-                DataTable dt1 = sql.GetDataTable();
-                if (dt1.Rows.Count == 0 || dt1.Rows[0]["horTime4"].ToString().Length == 0)
+                DataTable clics = sql.GetDataTable();
+                if (clics.Rows.Count == 0 || clics.Rows[0]["horTime4"].ToString().Length == 0)
                 {
                     r = MessageBox.Show("Votre pointage du jour semble incomplet. Etes-vous sûr de vouloir quitter ?", "dox@ml", MessageBoxButton.YesNo, MessageBoxImage.Hand);
                 }
