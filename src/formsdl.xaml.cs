@@ -130,7 +130,7 @@ namespace torriVan
             }
         }
 
-        private void CotesListView_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        private void CotesListView_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
         {
             if (CotesListView.SelectedItems.Count > 0)
             {
