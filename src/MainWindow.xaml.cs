@@ -57,7 +57,7 @@ namespace torriVan
         {
             if (passwordText.Password.Length > 0)
             {
-                if (!identification(passwordText.Password.ToString()))
+                if (!identification(passwordText.Password))
                 {
                     MessageBox.Show("Le mot de passe est incorrect", "dox@ML", MessageBoxButton.OK, MessageBoxImage.Information);
                     passwordText.Password = "";

@@ -129,21 +129,21 @@ namespace torriVan
                 tid.Header = dr["dbDBaseNom"].ToString() + " (" + dr["dbDBaseInitiale"].ToString() + ")";
 
                 mySQL.CommandText = "select dbDCGroupID,dbDCGroupNom from dbDcGroup where dbDCGroupIDdb=" + dr["dbDBaseID"].ToString() + " order by dbDCGroupID";
-                DataTable columns = mySQL.GetDataTable();
+                DataTable groups = mySQL.GetDataTable();
                 UniformGrid content = new UniformGrid();
                 content.Columns = 2;
                 content.Rows = 0;
                 bool first = true;
-                foreach (DataRow dr2 in columns.Rows)
+                foreach (DataRow groupRow in groups.Rows)
                 {
                     if (first) content.Rows++;
                     first = !first;
 
                     CheckBox cb = new CheckBox();
-                    cb.Content = dr2["dbDCGroupNom"].ToString();
+                    cb.Content = groupRow["dbDCGroupNom"].ToString();
                     cb.Margin = new System.Windows.Thickness(10);
-                    cb.Tag = dr2["dbDCGroupID"].ToString();
-                    cb.IsChecked = !(hidden.Contains(dr2["dbDCGroupID"].ToString()));
+                    cb.Tag = groupRow["dbDCGroupID"].ToString();
+                    cb.IsChecked = !(hidden.Contains(groupRow["dbDCGroupID"].ToString()));
 
                     content.Children.Add(cb);
                 }

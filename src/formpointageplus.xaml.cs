@@ -44,8 +44,8 @@ namespace torriVan
                 minutes.Items.Add(item);
                 if (i < 24)
                 {
-                    ComboBoxItem item2 = new ComboBoxItem { Content = i.ToString(), Tag = i.ToString() };
-                    hours.Items.Add(item2);
+                    ComboBoxItem hourItem = new ComboBoxItem { Content = i.ToString(), Tag = i.ToString() };
+                    hours.Items.Add(hourItem);
                 }
             }
             tbPointageComment.ToolTip = "Tapez vos commentaires éventuels ici. Ne remplissez la durée ci-dessus que pour les absences de moins d'une journée.";

@@ -19,7 +19,7 @@ namespace Iamlcs
         public YearReport(string login, int year)
         {
             SQL sql = new SQL("AlphaII");
-            // Choix : l'horaire du jour ouvrable est l'horaire hebdomadaire (suGenHebdo, en heures) divisé par 5 ;
+            // L'horaire du jour ouvrable est l'horaire hebdomadaire (suGenHebdo, en heures) divisé par 5 ;
             // suQuo ne sert qu'à désigner le personnel qui pointe (formPointageAdmin).
             sql.Parameters["@login"] = login;
             sql.CommandText = "select suGenHebdo from suGen where suGenID=@login";
