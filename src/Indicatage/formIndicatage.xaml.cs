@@ -113,16 +113,16 @@ namespace torriVan
             Grid.SetRow(clear, 5);
             searchForm.Children.Add(clear);
 
-            Button search1 = new Button();
-            search1.Name = "searchButton";
-            search1.Margin = new Thickness(3);
-            search1.Content = "Chercher";
-            search1.FontSize = 16;
-            search1.IsDefault = true;
-            search1.Click += new System.Windows.RoutedEventHandler(this.searchButton_Click);
-            Grid.SetColumn(search1, 1);
-            Grid.SetRow(search1, 5);
-            searchForm.Children.Add(search1);
+            Button searchButton = new Button();
+            searchButton.Name = "searchButton";
+            searchButton.Margin = new Thickness(3);
+            searchButton.Content = "Chercher";
+            searchButton.FontSize = 16;
+            searchButton.IsDefault = true;
+            searchButton.Click += new System.Windows.RoutedEventHandler(this.searchButton_Click);
+            Grid.SetColumn(searchButton, 1);
+            Grid.SetRow(searchButton, 5);
+            searchForm.Children.Add(searchButton);
 
             for (int i = 1; i < 7; i++)
             {
@@ -156,15 +156,15 @@ namespace torriVan
                     addForm.Children.Add(cbx);
                 }
             }
-            Button clear2 = new Button();
-            clear2.Name = "clearAddButton";
-            clear2.Margin = new Thickness(3);
-            clear2.Tag = "addForm";
-            clear2.Content = "Réinitialiser";
-            clear2.Click += new System.Windows.RoutedEventHandler(this.clearButton_Click);
-            Grid.SetColumn(clear2, 0);
-            Grid.SetRow(clear2, 6);
-            addForm.Children.Add(clear2);
+            Button clearAddButton = new Button();
+            clearAddButton.Name = "clearAddButton";
+            clearAddButton.Margin = new Thickness(3);
+            clearAddButton.Tag = "addForm";
+            clearAddButton.Content = "Réinitialiser";
+            clearAddButton.Click += new System.Windows.RoutedEventHandler(this.clearButton_Click);
+            Grid.SetColumn(clearAddButton, 0);
+            Grid.SetRow(clearAddButton, 6);
+            addForm.Children.Add(clearAddButton);
 
             Button add = new Button();
             add.Name = "addButton";
@@ -186,7 +186,6 @@ namespace torriVan
             searchResults.Height = global.ActualHeight - searchForm.ActualHeight - 40;
             searchResults.Children.Clear();
 
-            int nb_cbx = 0;
             StringBuilder sbSQL = new StringBuilder();
             foreach (Grid child in searchForm.Children.OfType<Grid>())
             {
@@ -206,7 +205,7 @@ namespace torriVan
                 }
                 foreach (CheckBox cbxChild in child.Children.OfType<CheckBox>())
                 {
-                    if (cbxChild.Name == "texte" && cbxChild.IsChecked == true)
+                    if (cbxChild.Name == "sansDestinataire" && cbxChild.IsChecked == true)
                     {
                         sbSQL.Append(" (");
                         for (int k = 1; k < 7; k++)
@@ -274,7 +273,6 @@ namespace torriVan
                 DataTable dt = search.GetDataTable();
                 foreach (DataRow notice in dt.Rows)
                 {
-                    nb_cbx++;
                     searchResults.Children.Add(noticeGrid(notice));
                 }
             }
@@ -551,7 +549,7 @@ namespace torriVan
                 indicID = DateTime.Now.Year.ToString() + month + day + "-" + number + "/" + Application.Current.Properties["initiales"].ToString();
                 StringBuilder sbinsert = new StringBuilder("indComplet,indYear,indMonth,indDay,indnumero,indID");
                 StringBuilder sbvalues = new StringBuilder("'" + indicID + "'," + DateTime.Now.Year.ToString() + "," + DateTime.Now.Month.ToString() + "," + DateTime.Now.Day.ToString() + "," + indicNumero.ToString() + ",'" + Application.Current.Properties["initiales"].ToString() + "'");
-                bool fill = true;
+                bool allEmpty = true;
                 foreach (ComboBox childcbx in addForm.Children.OfType<ComboBox>())
                 {
                     for (int i = 1; i < 7; i++)
@@ -566,13 +564,13 @@ namespace torriVan
                             {
                                 sbinsert.Append(",indsujet" + i.ToString());
                             }
-                            sbvalues.Append(",'" + childcbx.Text.ToString().Replace("'", "''") + "'");
-                            fill = false;
+                            sbvalues.Append(",'" + childcbx.Text.Replace("'", "''") + "'");
+                            allEmpty = false;
                             break;
                         }
                     }
                 }
-                if (!fill)
+                if (!allEmpty)
                 {
                     check.CommandText = "insert into Indic(" + sbinsert.ToString() + ") values(" + sbvalues.ToString() + ")";
                     check.DoDIU(SyncActivated, Application.Current.Properties["login"].ToString());
@@ -595,12 +593,12 @@ namespace torriVan
                         {
                             if (childcbx.Tag.ToString() == "destinataire")
                             {
-                                check.CommandText = "update indIc set inddest" + i.ToString() + "='" + childcbx.Text.ToString().Replace("'", "''") + "' where indComplet='" + indicID.Replace("'", "''") + "'";
+                                check.CommandText = "update indIc set inddest" + i.ToString() + "='" + childcbx.Text.Replace("'", "''") + "' where indComplet='" + indicID.Replace("'", "''") + "'";
                                 check.DoDIU(SyncActivated, Application.Current.Properties["login"].ToString());
                             }
                             else
                             {
-                                check.CommandText = "update indIc set indsujet" + i.ToString() + "='" + childcbx.Text.ToString().Replace("'", "''") + "' where indComplet='" + indicID.Replace("'", "''") + "'";
+                                check.CommandText = "update indIc set indsujet" + i.ToString() + "='" + childcbx.Text.Replace("'", "''") + "' where indComplet='" + indicID.Replace("'", "''") + "'";
                                 check.DoDIU(SyncActivated, Application.Current.Properties["login"].ToString());
                             }
                             break;
@@ -682,12 +680,12 @@ namespace torriVan
             bt.IsEnabled = false;
 
             //rechercher le fichier ou l'accès
-            Border foundFound = new Border();
-            foundFound.BorderBrush = Brushes.Blue;
-            foundFound.Background = Brushes.White;
-            foundFound.BorderThickness = new Thickness(0.2);
-            foundFound.CornerRadius = new CornerRadius(3);
-            foundFound.Margin = new Thickness(3);
+            Border borderFound = new Border();
+            borderFound.BorderBrush = Brushes.Blue;
+            borderFound.Background = Brushes.White;
+            borderFound.BorderThickness = new Thickness(0.2);
+            borderFound.CornerRadius = new CornerRadius(3);
+            borderFound.Margin = new Thickness(3);
             //localisation
             Button linkFound = new Button();
             linkFound.Background = Brushes.White;
@@ -719,7 +717,7 @@ namespace torriVan
                 linkFound.IsEnabled = false;
             }
 
-            foundFound.Child = linkFound;
+            borderFound.Child = linkFound;
 
             StringBuilder sbno = new StringBuilder(bt.Tag.ToString());
             sbno = sbno.Replace("/", "_");
@@ -761,7 +759,7 @@ namespace torriVan
                                 foldlink.Content = foldimg;
                                 wrapfolders.Children.Add(foldlink);
                             }
-                            wrapfolders.Children.Add(foundFound);
+                            wrapfolders.Children.Add(borderFound);
                             wholeOne.Children.Add(wrapfolders);
                             break;
                         }
@@ -851,9 +849,9 @@ namespace torriVan
         {
             //rechercher le nom prénom et ouvrir la/les adresses
             Button bt = sender as Button;
-            SQL str = new SQL("AlphaII", false);
-            str.CommandText = "select sdAdrID from sdAdr where sdAdrNomFamille + ' ' + sdAdrPrenom like '" + bt.Tag.ToString().Replace("'", "''") + "'";
-            DataTable adressefound = str.GetDataTable();
+            SQL search = new SQL("AlphaII", false);
+            search.CommandText = "select sdAdrID from sdAdr where sdAdrNomFamille + ' ' + sdAdrPrenom like '" + bt.Tag.ToString().Replace("'", "''") + "'";
+            DataTable adressefound = search.GetDataTable();
             if (adressefound.Rows.Count > 0)
             {
                 formAdresse f = new formAdresse();
@@ -919,10 +917,10 @@ namespace torriVan
                     }
                 }
                 sbcbx.Append(" order by champ");
-                SQL format = new SQL("AlphaII", false);
-                format.CommandText = sbcbx.ToString();
-                DataTable formats = format.GetDataTable();
-                foreach (DataRow row in formats.Rows)
+                SQL suggest = new SQL("AlphaII", false);
+                suggest.CommandText = sbcbx.ToString();
+                DataTable suggestions = suggest.GetDataTable();
+                foreach (DataRow row in suggestions.Rows)
                 {
                     ComboBoxItem cbi = new ComboBoxItem();
                     cbi.Content = row["champ"].ToString();
