@@ -111,8 +111,8 @@ namespace torriVan
                 //5 lignes
                 for (int i = 0; i < 5; i++)
                 {
-                    RowDefinition row1 = new RowDefinition();
-                    grid.RowDefinitions.Add(row1);
+                    RowDefinition rowDefinition = new RowDefinition();
+                    grid.RowDefinitions.Add(rowDefinition);
                 }
 
                 //boutton colonne 1 (identifiant)
@@ -350,13 +350,13 @@ namespace torriVan
         private void idButtonIn_Click(object sender, RoutedEventArgs e)
         {
             SQL sqlAmDB = new SQL("AlphaII");
-            Button hatedIdButton = sender as Button;
+            Button idButton = sender as Button;
             Keyboard.ClearFocus();
 
             try
             {
                 //annee colonne 1 (valeur)
-                String actuId = hatedIdButton.Tag.ToString();
+                String actuId = idButton.Tag.ToString();
                 String annee = int.Parse(((TextBox)this.FindName("yearTB" + actuId)).Text).ToString();
                 String mois = int.Parse(((TextBox)this.FindName("monthTB" + actuId)).Text).ToString();
                 String jour = int.Parse(((TextBox)this.FindName("dayTB" + actuId)).Text).ToString();
@@ -389,9 +389,9 @@ namespace torriVan
                 sqlAmDB.DoDIU(SyncActivated, Application.Current.Properties["login"].ToString());
 
             }
-            catch (Exception hatedException)
+            catch (Exception ex)
             {
-                System.Windows.MessageBox.Show("Impossible d'enregistrer les modifications." + hatedException.Message);
+                System.Windows.MessageBox.Show("Impossible d'enregistrer les modifications." + ex.Message);
             }
 
             navigateTo();
@@ -399,9 +399,9 @@ namespace torriVan
         private void getOutButton_Click(object sender, RoutedEventArgs e)
         {
             SQL sqlAmDB = new SQL("AlphaII");
-            Button hatedButton = sender as Button;
-            String actusID = hatedButton.Tag.ToString();
-            if (hatedButton.Background == Brushes.Red)
+            Button inOutButton = sender as Button;
+            String actusID = inOutButton.Tag.ToString();
+            if (inOutButton.Background == Brushes.Red)
             {
                 sqlAmDB.CommandText = "update acTus set ActusIDnwLtrToSend=0 where acTusID=" + actusID;
             }
@@ -429,8 +429,8 @@ namespace torriVan
             }
             sqlAmDB.CommandText = sqlAmDB.CommandText + "=" + nwltrID + " order by acTusAnnee desc,acTusMois desc,acTusJour desc,acTusID desc";
 
-            DataTable actusIn = sqlAmDB.GetDataTable();
-            ShowActus(InActus, actusIn, panel);
+            DataTable actus = sqlAmDB.GetDataTable();
+            ShowActus(InActus, actus, panel);
 
 
         }
@@ -702,7 +702,7 @@ namespace torriVan
                 {
                     try
                     {
-                        Mail aMail = new Mail(client, recipient, from, encoding, subject, result,null);
+                        new Mail(client, recipient, from, encoding, subject, result, null);
                         Sent.Add(recipient.Address);
                     }
                     catch (Exception e)
@@ -756,7 +756,7 @@ namespace torriVan
             });
         }
 
-        private void saveEdito_Click_1(object sender, RoutedEventArgs e)
+        private void saveEdito_Click(object sender, RoutedEventArgs e)
         {
             SQL sqlAmDB = new SQL("AlphaII");
             String editoContent = editoTB.Text;
@@ -769,7 +769,7 @@ namespace torriVan
             navigateTo();
         }
 
-        private void editoTB_TextChanged_1(object sender, TextChangedEventArgs e)
+        private void editoTB_TextChanged(object sender, TextChangedEventArgs e)
         {
             saveEdito.IsEnabled = true;
         }
