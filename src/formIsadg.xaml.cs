@@ -41,7 +41,7 @@ namespace torriVan
 
                 string FondsFolder = ExtensionsMethods.StationSpecialsFolders("Fonds");
 
-                var folsfound = Directory.GetDirectories(FondsFolder).Select(str => str = str.Replace(FondsFolder + "\\", "")).OrderBy(str=>str).ToList();
+                var folsfound = Directory.GetDirectories(FondsFolder).Select(str => str.Replace(FondsFolder + "\\", "")).OrderBy(str=>str).ToList();
 
                 FoldersListBox.ItemsSource = folsfound;
                 FoldersListBox.DisplayMemberPath = "";
@@ -110,13 +110,13 @@ namespace torriVan
 
         private void ShowXlsxFileContent(IsadgElement Element)
         {
-            TabControlTsadg.Items.Clear();
+            TabControlIsadg.Items.Clear();
 
             if (Element != null
                 && File.Exists(Path.Combine(Element.LinkedDirectory.FullName, "Isadg.xlsx")))
             {
-                Excel.Application XlFile = new Excel.Application();
-                XlFile.Visible = false;
+                Excel.Application XlApp = new Excel.Application();
+                XlApp.Visible = false;
                 Excel._Workbook workbook = null;
 
 
@@ -125,35 +125,35 @@ namespace torriVan
                 var tbi = new TabItem();
                 try
                 {
-                    workbook = XlFile.Workbooks.Open(Path.Combine(Element.LinkedDirectory.FullName, "Isadg.xlsx"));
-                    TabControlTsadg.Tag = Element;
+                    workbook = XlApp.Workbooks.Open(Path.Combine(Element.LinkedDirectory.FullName, "Isadg.xlsx"));
+                    TabControlIsadg.Tag = Element;
                     while (sheetn <= workbook.Sheets.Count)
                     {
                         Excel._Worksheet worksheet = workbook.Sheets[sheetn];
                         tbi = new TabItem();
                         tbi.Header = worksheet.Name;
-                        Grid grd1 = new Grid();
-                        ColumnDefinition coldef1 = new ColumnDefinition();
-                        coldef1.Width = new GridLength(150);
-                        grd1.ColumnDefinitions.Add(coldef1);
-                        coldef1 = new ColumnDefinition();
-                        grd1.ColumnDefinitions.Add(coldef1);
+                        Grid grdSheet = new Grid();
+                        ColumnDefinition coldef = new ColumnDefinition();
+                        coldef.Width = new GridLength(150);
+                        grdSheet.ColumnDefinitions.Add(coldef);
+                        coldef = new ColumnDefinition();
+                        grdSheet.ColumnDefinitions.Add(coldef);
                         rown = 1;
                         while (worksheet.Cells[rown, 1].Value != null
                             && Convert.ToString(worksheet.Cells[rown, 1].Value).Length > 0)
                         {
                             var rd = new RowDefinition();
                             rd.Height = GridLength.Auto;
-                            grd1.RowDefinitions.Add(rd);
+                            grdSheet.RowDefinitions.Add(rd);
 
                             TextBlock tb = new TextBlock();
                             tb.TextWrapping = TextWrapping.WrapWithOverflow;
                             tb.VerticalAlignment = VerticalAlignment.Center;
-                            tb.Text = (string)Convert.ToString(worksheet.Cells[rown, 1].Value);
+                            tb.Text = Convert.ToString(worksheet.Cells[rown, 1].Value);
                             if (worksheet.Cells[rown, 1].Font.Bold == true) tb.FontWeight = FontWeights.Bold;
                             Grid.SetColumn(tb, 0);
                             Grid.SetRow(tb, rown - 1);
-                            grd1.Children.Add(tb);
+                            grdSheet.Children.Add(tb);
 
 
                             Grid grdValue = new Grid();
@@ -215,11 +215,11 @@ namespace torriVan
                                 //Spécifique pour les cellules où il y a des dates de début et ou de fin à afficher
                                 if (sheetn == 1 && rown == 3)
                                 {
-                                    var cd1 = new ColumnDefinition();
-                                    cd1.Width = new GridLength(10, GridUnitType.Pixel);
-                                    grdValue.ColumnDefinitions.Add(cd1);
-                                    var cd2 = new ColumnDefinition();
-                                    grdValue.ColumnDefinitions.Add(cd2);
+                                    var cdSpacer = new ColumnDefinition();
+                                    cdSpacer.Width = new GridLength(10, GridUnitType.Pixel);
+                                    grdValue.ColumnDefinitions.Add(cdSpacer);
+                                    var cdDatesFin = new ColumnDefinition();
+                                    grdValue.ColumnDefinitions.Add(cdDatesFin);
 
                                     TextBox tbdatesfin = new TextBox();
                                     tbdatesfin.Tag = new XlsFieldCoordinates(1, 3, 3);
@@ -251,13 +251,13 @@ namespace torriVan
                             grdValue.Children.Add(ControlIsadgField);
                             Grid.SetColumn(grdValue, 1);
                             Grid.SetRow(grdValue, rown - 1);
-                            grd1.Children.Add(grdValue);
+                            grdSheet.Children.Add(grdValue);
 
                             rown++;
                         }
 
-                        tbi.Content = grd1;
-                        TabControlTsadg.Items.Add(tbi);
+                        tbi.Content = grdSheet;
+                        TabControlIsadg.Items.Add(tbi);
                         sheetn++;
                     }
                 }
@@ -268,19 +268,19 @@ namespace torriVan
                 finally
                 {
                     workbook?.Close();
-                    XlFile.Quit();
+                    XlApp.Quit();
                 }
             }
         }
 
         private bool DoesTheDisplayedXlsHaveUnsavedInfos()
         {
-            foreach (TabItem ti in TabControlTsadg.Items)
+            foreach (TabItem ti in TabControlIsadg.Items)
             {
                 var grid = ti.Content as Grid;
-                foreach (var grid2 in grid.Children.OfType<Grid>())
+                foreach (var grdValue in grid.Children.OfType<Grid>())
                 {
-                    if (grid2.Children.OfType<Control>().Where(t => t.BorderBrush == System.Windows.Media.Brushes.Black && t.Tag != null).Count() > 0) return true;
+                    if (grdValue.Children.OfType<Control>().Where(t => t.BorderBrush == System.Windows.Media.Brushes.Black && t.Tag != null).Count() > 0) return true;
                 }
 
             }
@@ -291,22 +291,22 @@ namespace torriVan
         private void Save()
         {
             //Sauvegarde dans le Xlsx
-            Excel.Application XlFile = null;
+            Excel.Application XlApp = null;
             Excel._Workbook workbook = null;
             try
             {
-                var ie = (IsadgElement)TabControlTsadg.Tag;
+                var ie = (IsadgElement)TabControlIsadg.Tag;
                 Mouse.OverrideCursor = Cursors.Wait;
-                XlFile = new Excel.Application();
-                XlFile.Visible = false;
-                workbook = XlFile.Workbooks.Open(Path.Combine(ie.LinkedDirectory.FullName, "Isadg.xlsx"));
+                XlApp = new Excel.Application();
+                XlApp.Visible = false;
+                workbook = XlApp.Workbooks.Open(Path.Combine(ie.LinkedDirectory.FullName, "Isadg.xlsx"));
                 //On parcourt les items des Tabs
-                foreach (TabItem ti in TabControlTsadg.Items)
+                foreach (TabItem ti in TabControlIsadg.Items)
                 {
                     var grid = ti.Content as Grid;
-                    foreach (var grid2 in grid.Children.OfType<Grid>())
+                    foreach (var grdValue in grid.Children.OfType<Grid>())
                     {
-                        foreach (Control ctl in grid2.Children.OfType<Control>().Where(t => t.BorderBrush == System.Windows.Media.Brushes.Black && t.Tag != null))
+                        foreach (Control ctl in grdValue.Children.OfType<Control>().Where(t => t.BorderBrush == System.Windows.Media.Brushes.Black && t.Tag != null))
                         {
                             var xlc = (XlsFieldCoordinates)(ctl.Tag);
                             Excel._Worksheet worksheet = workbook.Sheets[xlc.Sheet];
@@ -318,7 +318,7 @@ namespace torriVan
                     }
                 }
                 workbook.Save();
-                XlFile.Quit();
+                XlApp.Quit();
                 
                 //On gère le problème de l'isComplete
                 ie.ReevaluateIsComplete();
@@ -328,7 +328,7 @@ namespace torriVan
             catch (Exception exp)
             {
                 workbook?.Close(false);
-                XlFile?.Quit();
+                XlApp?.Quit();
                 Mouse.OverrideCursor = null;
                 System.Windows.MessageBox.Show("Informations non sauvegardées ! " + exp.Message);
             }
@@ -342,7 +342,7 @@ namespace torriVan
             {
                 try
                 {
-                    TabControlTsadg.Items.Clear();
+                    TabControlIsadg.Items.Clear();
                     if (Element.Delete() == false)
                     {
                         ExplorerTv.Items.Clear();
@@ -359,8 +359,7 @@ namespace torriVan
 
         private void ExplorerTv_KeyUp(object sender, KeyEventArgs e)
         {
-            IsadgElement Element;
-            Element = (IsadgElement)ExplorerTv.SelectedItem;
+            IsadgElement Element = (IsadgElement)ExplorerTv.SelectedItem;
             if (e.Key == Key.Delete && Element != null)
             {
                 DeleteElement(Element);
@@ -370,30 +369,26 @@ namespace torriVan
 
         private void ReevaluateLinkedFichesMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            IsadgElement Element;
-            Element = (IsadgElement)ExplorerTv.SelectedItem;
+            IsadgElement Element = (IsadgElement)ExplorerTv.SelectedItem;
             Element.RaisePropertyChanged("LinkedDirectory");
         }
 
         private void DeleteElementMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            IsadgElement Element;
-            Element = (IsadgElement)ExplorerTv.SelectedItem;
+            IsadgElement Element = (IsadgElement)ExplorerTv.SelectedItem;
             DeleteElement(Element);
         }
 
         private void AddXlsxMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            IsadgElement Element;
-            Element = (IsadgElement)ExplorerTv.SelectedItem;
+            IsadgElement Element = (IsadgElement)ExplorerTv.SelectedItem;
             Element.CreateXlsxFile(torriVan.Properties.Resources.Isadg);
             ShowXlsxFileContent(Element);
         }
 
         private void RenameElementMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            IsadgElement Element;
-            Element = (IsadgElement)ExplorerTv.SelectedItem;
+            IsadgElement Element = (IsadgElement)ExplorerTv.SelectedItem;
             Element.DisplayMode = "Edit";
         }
 
@@ -434,8 +429,7 @@ namespace torriVan
 
         private void UnbindCotexMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            IsadgElement Element;
-            Element = (IsadgElement)ExplorerTv.SelectedItem;
+            IsadgElement Element = (IsadgElement)ExplorerTv.SelectedItem;
             MessageBoxResult mbr = MessageBox.Show("Etes-vous sûr de vouloir supprimer la cote associée à ce dossier ?", "torriVan", MessageBoxButton.YesNo);
             if (mbr == MessageBoxResult.Yes)
             {

@@ -160,11 +160,11 @@ namespace Iamlcs
         /// <summary>Le nom du dossier en B2 de la première feuille (champ que formIsadg ne laisse pas modifier).</summary>
         private void WriteFolderName()
         {
-            Excel.Application xlFile = new Excel.Application();
+            Excel.Application xlApp = new Excel.Application();
             Excel._Workbook workbook = null;
             try
             {
-                workbook = xlFile.Workbooks.Open(XlsxFile);
+                workbook = xlApp.Workbooks.Open(XlsxFile);
                 Excel._Worksheet worksheet = workbook.Sheets[1];
                 worksheet.Cells[2, 2] = Title;
                 workbook.Save();
@@ -172,7 +172,7 @@ namespace Iamlcs
             finally
             {
                 workbook?.Close();
-                xlFile.Quit();
+                xlApp.Quit();
             }
         }
 
@@ -190,11 +190,11 @@ namespace Iamlcs
 
         private static bool IsWorkbookComplete(string file)
         {
-            Excel.Application xlFile = new Excel.Application();
+            Excel.Application xlApp = new Excel.Application();
             Excel._Workbook workbook = null;
             try
             {
-                workbook = xlFile.Workbooks.Open(file);
+                workbook = xlApp.Workbooks.Open(file);
                 for (int sheetn = 1; sheetn <= workbook.Sheets.Count; sheetn++)
                 {
                     Excel._Worksheet worksheet = workbook.Sheets[sheetn];
@@ -212,7 +212,7 @@ namespace Iamlcs
             finally
             {
                 workbook?.Close();
-                xlFile.Quit();
+                xlApp.Quit();
             }
         }
 
