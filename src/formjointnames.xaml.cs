@@ -22,11 +22,11 @@ namespace torriVan
             {
                 if (TNomSearchNameTB.Text.Length > 0)
                 {
-                    Iamlcs.SQL SQL1 = new Iamlcs.SQL("AlphaII", false);
-                    SQL1.CommandText = "select stNomNomFamille,stNomPrenom,stNomID,stNomIDstPer from stNom" +
+                    Iamlcs.SQL sql = new Iamlcs.SQL("AlphaII", false);
+                    sql.CommandText = "select stNomNomFamille,stNomPrenom,stNomID,stNomIDstPer from stNom" +
                     " where stNomNomFamille like '" + TNomSearchNameTB.Text.Replace("'", "''") + "%' order by stNomNomFamille,stNomPrenom";
-                    System.Data.DataTable dt1 = SQL1.GetDataTable();
-                    SelectedNamesLV.ItemsSource = dt1.DefaultView;
+                    System.Data.DataTable names = sql.GetDataTable();
+                    SelectedNamesLV.ItemsSource = names.DefaultView;
                 }
             }
         }
@@ -47,20 +47,20 @@ namespace torriVan
 
         private void DoAssociateBtn_Click(object sender, RoutedEventArgs e)
         {
-            var SaelectedPersonNames = DoAssociateStp.Children.OfType<CheckBox>().Where((cb) => cb.IsChecked == true).ToList();
-            if (SaelectedPersonNames.Count() > 1)
+            var SelectedPersonNames = DoAssociateStp.Children.OfType<CheckBox>().Where((cb) => cb.IsChecked == true).ToList();
+            if (SelectedPersonNames.Count() > 1)
             {
-                var WhereINTag = string.Join(",", SaelectedPersonNames.Select(cb=>cb.Tag.ToString()).ToArray());
-                SQL SQL1 = new SQL("AlphaII", false);
-                SQL1.CommandText = "update stNom set stNomIDstPer = " + SaelectedPersonNames.First().Tag.ToString() + " where stNomIDstPer in (" + WhereINTag + ")";
+                var WhereINTag = string.Join(",", SelectedPersonNames.Select(cb=>cb.Tag.ToString()).ToArray());
+                SQL sql = new SQL("AlphaII", false);
+                sql.CommandText = "update stNom set stNomIDstPer = " + SelectedPersonNames.First().Tag.ToString() + " where stNomIDstPer in (" + WhereINTag + ")";
                 try
                 {
-                    SQL1.DoDIU(true, "0");
+                    sql.DoDIU(true, "0");
                     MessageBox.Show("Association réussie");
                 }
-                catch (Exception EX1)
+                catch (Exception ex)
                 {
-                    MessageBox.Show("Erreur d'exécution : "+EX1.Message + Environment.NewLine+SQL1.CommandText); ;
+                    MessageBox.Show("Erreur d'exécution : "+ex.Message + Environment.NewLine+sql.CommandText);
                 }
             }
             else
