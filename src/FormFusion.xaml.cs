@@ -27,7 +27,7 @@ namespace torriVan
             SQL sql = new SQL("AlphaII", false);
             sql.CommandText = "select * from dbField where dbFieldID in (" + casids + ")";
             var FilteredDataRows = sql.GetDataTable().Select();
-            foreach (var id in ids) //  obtengo los datos del rnmp seleccionado de cada cid
+            foreach (var id in ids)
                 DbRecords.Add(new Iamlcs.DbRecord(id, null, "2", 0, DataSetOfNonEditableDataTables, FilteredDataRows, false));
             foreach (DataRow r in FilteredDataRows)
             {
@@ -57,11 +57,11 @@ namespace torriVan
             stp.Orientation = Orientation.Vertical;
             foreach (Iamlcs.DbRecord dbr in DbRecords)
             {
-                var ceb = new Iamlcs.ExportField();
-                ceb.format = Iamlcs.FormatNotice.Json;
-                ceb.SpecialUse = "OnlyExp";
-                ceb.dbRecord = dbr;
-                var text = ceb.GetContent(row["dbFieldName"].ToString(), row["dbFieldSingleField"].ToString(), row["dbFieldToXml"].ToString());
+                var exportField = new Iamlcs.ExportField();
+                exportField.format = Iamlcs.FormatNotice.Json;
+                exportField.SpecialUse = "OnlyExp";
+                exportField.dbRecord = dbr;
+                exportField.GetContent(row["dbFieldName"].ToString(), row["dbFieldSingleField"].ToString(), row["dbFieldToXml"].ToString());
 
                 Button btn = new Button();
                 btn.Width = 400;
@@ -70,7 +70,7 @@ namespace torriVan
                 TextBlock tb = new TextBlock();
                 tb.TextWrapping = TextWrapping.Wrap;
                 tb.FontSize = 14;
-                tb.Text = ceb.TxtContent.ToString();
+                tb.Text = exportField.TxtContent.ToString();
                 tb.Padding = new Thickness(10);
                 tb.Foreground = Brushes.RoyalBlue;
                 btn.Content = tb;

@@ -34,8 +34,7 @@ namespace torriVan
                 rb.Click               += delegate (object sender, RoutedEventArgs e) {
                     if (dbbase["dbDBaseInitiale"].ToString().Length > 0)
                     {
-                        List<DBInfo> temp = Tables.Where(t => t.UsedFor.Contains(dbbase["dbDBaseInitiale"].ToString())).ToList();
-                        ElementsTV.ItemsSource = temp;
+                        ElementsTV.ItemsSource = Tables.Where(t => t.UsedFor.Contains(dbbase["dbDBaseInitiale"].ToString())).ToList();
                     } else {
                         ElementsTV.ItemsSource = Tables;
                     }

@@ -21,10 +21,9 @@ namespace torriVan
         public formIsadg2(string StartChildID=null, string StartChildCote=null)
         {
             InitializeComponent();
-            var GridIsadg = new WPFCustomControls.gridIsadg(StartChildID, StartChildCote);
+            GridIsadg = new WPFCustomControls.gridIsadg(StartChildID, StartChildCote);
             DockPanel.SetDock(GridIsadg, Dock.Top);
             ContentDP.Children.Add(GridIsadg);
-            this.GridIsadg=GridIsadg;
         }
         public System.Collections.Generic.List<string> ChildrenIDS = new System.Collections.Generic.List<string>();
         private void OpenElementBtn_Click(object sender, RoutedEventArgs e)

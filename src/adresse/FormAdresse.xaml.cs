@@ -26,12 +26,11 @@ namespace torriVan
             SQL ma_bdd = new SQL("AlphaII");
             ma_bdd.CommandText = "select * from sdAdr inner join pgPay on sdAdr.sdAdrIdpgPay=pgPay.pgPayID where sdAdrNomFamille + ' ' + sdAdrPrenom like '" + Tag.ToString().Replace("'", "''") + "'";
             var dta = ma_bdd.GetDataTable();
-            GridLengthConverter gridLengthConverter = new GridLengthConverter();
             Grid datagrid = new Grid();
-            ColumnDefinition definition = new ColumnDefinition();
-            datagrid.ColumnDefinitions.Add(definition);
-            ColumnDefinition definition01 = new ColumnDefinition();
-            datagrid.ColumnDefinitions.Add(definition01);
+            ColumnDefinition adresseColumn = new ColumnDefinition();
+            datagrid.ColumnDefinitions.Add(adresseColumn);
+            ColumnDefinition numerosColumn = new ColumnDefinition();
+            datagrid.ColumnDefinitions.Add(numerosColumn);
 
             RowDefinition rowDefinition;
             for (int i = 0; i < dta.Rows.Count; i++)
